@@ -1,0 +1,18 @@
+namespace Cylarel.Digger
+{
+    using FieldGamesCommonUI;
+    using FieldGamesCommonUI.Controls;
+    using FieldGamesCommonUI.Common;
+
+    public class CommandPanelButton : Button
+    {
+        public override void Measure(BaseGamePanel gamePanel, Size availableSize)
+        {
+            base.Measure(gamePanel, availableSize);
+            if (gamePanel is GameFieldPanel gameFieldPanel)
+            {
+                this.DesiredSize = (1.35f * gameFieldPanel.RelativeCellSize.ToVector2()).ToSize();
+            }
+        }
+    }
+}

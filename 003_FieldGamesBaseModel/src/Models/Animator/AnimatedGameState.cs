@@ -1,0 +1,12 @@
+namespace Cylarel.FieldGamesBaseModel
+{
+    /// <summary>
+    /// The state of an animated game.
+    /// </summary>
+    public enum AnimatedGameState
+    {
+        ProcessingLevelCompleted,
+        Undefined,
+        Updating
+    }
+}

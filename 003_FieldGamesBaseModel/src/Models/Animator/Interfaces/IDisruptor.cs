@@ -1,0 +1,7 @@
+namespace Cylarel.FieldGamesBaseModel
+{
+    public interface IDisruptor
+    {
+        void DisposeObject(BaseAnimatedObject gameObject);
+    }
+}

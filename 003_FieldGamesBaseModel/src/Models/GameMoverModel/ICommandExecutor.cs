@@ -1,0 +1,8 @@
+namespace Cylarel.FieldGamesBaseModel
+{
+    public interface ICommandExecutor
+    {
+        bool CanExecute(GameObjectCommand command);
+        void Execute(GameObjectCommand command);
+    }
+}

@@ -1,0 +1,29 @@
+using Cylarel.FieldGamesCommonUI.Media;
+using Microsoft.Xna.Framework;
+
+namespace Cylarel.FieldGamesCommonUI.Controls
+{
+    public class RectangleRenderer : CachedTextureRenderer
+    {
+        public new RectangleStyle Style
+        {
+            get
+            {
+                return (RectangleStyle)base.Style;
+            }
+            set
+            {
+                base.Style = value;
+            }
+        }
+
+        protected override void VerifyTexture(BaseGamePanel gamePanel)
+        {
+            if (CachedTexture == null)
+            {
+                var rect = new Rect(new Vector2(0, 0), Size);
+                CachedTexture = Utilities.CreateRectangleTexture(gamePanel, rect, StrokeThickness, Style);
+            }
+        }
+    }
+}

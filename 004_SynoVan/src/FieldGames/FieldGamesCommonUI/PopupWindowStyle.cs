@@ -1,0 +1,8 @@
+using Cylarel.FieldGamesCommonUI.Controls;
+
+namespace Cylarel.FieldGamesCommonUI
+{
+    public class PopupWindowStyle : RectangleStyle
+    {
+    }
+}
