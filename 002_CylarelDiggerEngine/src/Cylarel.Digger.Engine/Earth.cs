@@ -44,7 +44,7 @@ namespace Cylarel.Digger.Engine
 
         protected override void OnBroken(BaseAnimatedObject destroyer)
         {
-            if (State == EarthState.Full)
+            if (State == EarthState.Filled)
             {
                 var movingObject = destroyer as BaseMovingObject;
                 if (movingObject != null)

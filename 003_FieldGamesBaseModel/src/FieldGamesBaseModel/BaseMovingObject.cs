@@ -147,7 +147,7 @@ namespace Cylarel.FieldGamesBaseModel
       if (result)
       {
         var nextCell = Cell + movingDirection;
-        result = GameModel.IsCoordinatesValid(nextCell);
+        result = ((BaseFieldModel)GameModel).IsCoordinatesValid(nextCell);
         if (result)
         {
           result = !GameModel.AllObjects.OfType<BaseMovingObject>()

@@ -21,6 +21,20 @@ namespace Cylarel.Digger.Engine
 		private readonly CellArray nobbinRouteArray;
 		private readonly CellArray hobbinRouteArray;
 
+		public GameFieldModel(GameSettings settings)
+		{
+			Settings = settings;
+			Width = 17;
+			Height = 12;
+			random = new Random();
+			levelStateList = new List<LevelState>();
+			scoreToGetNextExtraLife = ExtraLifeScoreStep;
+			nobbinRouteArray = CreateRouteArray();
+			hobbinRouteArray = CreateRouteArray();
+			NobbinPathConnection = new LeePathConnectionAlgorithm(nobbinRouteArray) { IsCoordinatesValid = IsCoordinatesValid };
+			HobbinPathConnection = new LeePathConnectionAlgorithm(hobbinRouteArray) { IsCoordinatesValid = IsCoordinatesValid };
+		}
+
 		public override bool CanUpdate
 		{
 			get
@@ -422,6 +436,13 @@ namespace Cylarel.Digger.Engine
 			}
 		}
 
+		private CellArray CreateRouteArray()
+		{
+			var routeArray = new CellArray { Width = Width, Height = Height, CreateCell = CreateCell };
+			routeArray.Initialize();
+			return routeArray;
+		}
+
 		private void SetStatesForRouteCalculation()
 		{
 			var currentObjects = AllAnimatedObjects.OfType<BaseMovingObject>().ToList();
@@ -450,7 +471,7 @@ namespace Cylarel.Digger.Engine
 					flag = currentAnimatedObjects.OfType<Gold>().Any(gold =>
 					(!gold.IsMoving && gold.Cell == cellModel.Coordinates && !gold.IsBroken) || (gold.IsMoving && gold.NextCell == cellModel.Coordinates));
 				}
-				cellModel.State = flag ? CellState.Busy : CellState.Free;
+				cellModel.State = flag ? CellState.Earth : CellState.Empty;
 			}
 			currentStaticObjects.Clear();
 			currentAnimatedObjects?.Clear();
@@ -463,7 +484,7 @@ namespace Cylarel.Digger.Engine
 			{
 				var cellModel = (CellModel)baseCellModel;
 				var flag = currentObjects.Any(o => o.Cell == cellModel.Coordinates && (o is Emerald || o is Bonus));
-				cellModel.State = flag ? CellState.Busy : CellState.Free;
+				cellModel.State = flag ? CellState.Earth : CellState.Empty;
 			}
 			currentObjects.Clear();
 		}

@@ -1,0 +1,77 @@
+using System;
+
+namespace Cylarel
+{
+    /// <summary>
+    /// A width and a height.
+    /// </summary>
+    public struct Size : IEquatable<Size>
+    {
+        #region Constructors
+
+        public Size(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        #endregion Constructors
+
+        #region Properties
+
+        /// <summary>
+        /// The size of no width and no height.
+        /// </summary>
+        public static Size Empty => new Size(0, 0);
+
+        public double Height { get; set; }
+
+        /// <summary>
+        /// True when both the width and the height are zero.
+        /// </summary>
+        public bool IsEmpty => Width == 0 && Height == 0;
+
+        /// <summary>
+        /// True when both the width and the height are finite and greater than zero.
+        /// </summary>
+        public bool IsValid => Width > 0 && Height > 0 && !double.IsInfinity(Width) && !double.IsInfinity(Height);
+
+        public double Width { get; set; }
+
+        #endregion Properties
+
+        #region Methods
+
+        public static bool operator ==(Size left, Size right)
+        {
+            return left.Equals(right);
+        }
+
+        public static bool operator !=(Size left, Size right)
+        {
+            return !left.Equals(right);
+        }
+
+        public bool Equals(Size other)
+        {
+            return Width == other.Width && Height == other.Height;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Size other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(Width, Height);
+        }
+
+        public override string ToString()
+        {
+            return $"{Width}x{Height}";
+        }
+
+        #endregion Methods
+    }
+}
