@@ -64,7 +64,7 @@ namespace Cylarel.Digger
 
 					if (AnimatedObject is Earth earth)
 					{
-						if (earth.State == EarthState.Ok)
+						if (earth.State == EarthState.Filled)
 						{
 							spriteBatch.Draw(Image, destinationRect.ToRectangle(), sourceRect.ToRectangle(),
 								TintColor, Transform.Rotation, Transform.Origin, SpriteEffects.None, 0);
@@ -82,10 +82,10 @@ namespace Cylarel.Digger
 							int frameIdx = 0;
 							switch (earth.State)
 							{
-								case EarthState.FirstLevelBefore: frameIdx = 1; break;
-								case EarthState.SecondLevelBefore: frameIdx = 2; break;
-								case EarthState.ThirdLevelBefore: frameIdx = 3; break;
-								case EarthState.Clear: frameIdx = 4; break;
+								case EarthState.EmptyBottom: frameIdx = 1; break;
+								case EarthState.EmptyLeft: frameIdx = 2; break;
+								case EarthState.EmptyRight: frameIdx = 3; break;
+								case EarthState.EmptyTop: frameIdx = 4; break;
 							}
 
 							//Mask
@@ -112,7 +112,7 @@ namespace Cylarel.Digger
 		{
 			if (AnimatedObject is BaseMovingObject movingObject)
 			{
-				SpriteIdx = movingObject.Cell.Row * movingObject.GameModel.Width + movingObject.Cell.Column;
+				SpriteIdx = movingObject.Cell.Row * ((BaseFieldModel)movingObject.GameModel).Width + movingObject.Cell.Column;
 				SpriteCount = 1;
 
 				base.UpdateAnimationSettings(updateParameters);

@@ -23,13 +23,13 @@ namespace Cylarel.Digger
 
 			if (AnimatedObject is Enemy enemy)
 			{
-				if (enemy.Mode == EneyMode.Angry)
+				if (enemy.Mode == EneyMode.Hobbin)
 				{
 					AnimationState.SetAnimation(0, "angry", true);
 					return;
 				}
 
-				if (enemy.Mode == EneyMode.Patrol)
+				if (enemy.Mode == EneyMode.Nobbin)
 				{
 					AnimationState.SetAnimation(0, "walk", true);
 				}

@@ -31,8 +31,8 @@ namespace Cylarel.Digger
 				{
 					Background = new SolidColorBrush(Color.Green)
 				},
-				HorizontalAlignment = HorizontalAlignment.Right,
-				VerticalAlignment = VerticalAlignment.Bottom
+				HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Right,
+				VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Bottom
 			};
 			this.gameModel = gameModel;
 
@@ -46,8 +46,8 @@ namespace Cylarel.Digger
 
 			levelLabelTextBlock = new TextBlock
 			{
-				HorizontalAlignment = HorizontalAlignment.Center,
-				VerticalAlignment = VerticalAlignment.Center,
+				HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+				VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center,
 				Style = new TextBlockStyle
 				{
 					FontSize = 0.006,
@@ -61,8 +61,8 @@ namespace Cylarel.Digger
 
 			levelNumberTextBlock = new TextBlock
 			{
-				HorizontalAlignment = HorizontalAlignment.Center,
-				VerticalAlignment = VerticalAlignment.Center,
+				HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+				VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center,
 				Style = new TextBlockStyle
 				{
 					FontSize = 0.006,
@@ -178,8 +178,8 @@ namespace Cylarel.Digger
 				stackPanel.Children.Add(new Image()
 				{
 					Texture = GameResources.DiggerTexture,
-					HorizontalAlignment = HorizontalAlignment.Center,
-					VerticalAlignment = VerticalAlignment.Center
+					HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+					VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center
 				});
 			}
 

@@ -23,8 +23,8 @@ namespace Digger.Tests
             {
                 var movingObject = (BaseMovingObject)AnimatedObject;
                 var direction = movingObject.MovingDirection;
-                return new Rect(movingObject.Cell.Column + movingObject.Position.X * direction.Column,
-                    movingObject.Cell.Row + movingObject.Position.Y * direction.Row, 1, 1);
+                return new Rect((float)(movingObject.Cell.Column + movingObject.Position.X * direction.Column),
+                    (float)(movingObject.Cell.Row + movingObject.Position.Y * direction.Row), 1, 1);
             }
         }
 

@@ -6,7 +6,6 @@ using Android.Widget;
 using Firebase.Analytics;
 using Cylarel.Digger.Engine;
 using Cylarel.Digger.Popups;
-using Cylarel.Digger.Rules;
 using Cylarel.FieldGamesBaseModel;
 using Cylarel.FieldGamesCommonUI;
 using Cylarel.FieldGamesCommonUI.Controls;
@@ -141,7 +140,7 @@ namespace Cylarel.Digger
             else if (gameObject is Engine.Bullet)
             {
                 BulletAnimator bulletAnimator = new BulletAnimator(GameResources.GetAnimationParameters(typeof(Engine.Bullet)));
-                bulletAnimator.AnimationMeasure.StartPosition =
+                ((CellAnimatorMeasure)bulletAnimator.AnimationMeasure).StartPosition =
                     (gameObject as Bullet).MovingDirection.IsHorisontal ? new Position(0, 0.375) : new Position(0.375, 0);
                 animator = bulletAnimator;
             }
@@ -237,7 +236,7 @@ namespace Cylarel.Digger
                                                                                             .AnimatorParameters))
                                                       {
                                                           Cell = e.NewValue.Coordinates,
-                                                          State = EarthState.Default
+                                                          State = EarthState.Filled
                                                       });
                         break;
                     case CellState.Emerald:
@@ -261,8 +260,8 @@ namespace Cylarel.Digger
                                                             ZIndex = 2
                                                         });
                         break;
-                    case CellState.ClassicEnemy:
-                        gameModel.CreateEnemy(EneyMode.Classic, e.NewValue.Coordinates,
+                    case CellState.Hobbin:
+                        gameModel.CreateEnemy(EneyMode.Hobbin, e.NewValue.Coordinates,
                                               new EnemyAnimator(Panel, spineEffect));
                         break;
                     case CellState.Nobbin:
@@ -281,30 +280,30 @@ namespace Cylarel.Digger
             GamePadCommandManager gamePadCommands = new GamePadCommandManager() { PlayerIndex = PlayerIndex.One };
             gamePadCommands.AddCommands(new GamePadButtonCommand(Buttons.DPadDown)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingDown),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingDown)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveDown),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveDown)
             });
 
             gamePadCommands.AddCommands(new GamePadButtonCommand(Buttons.DPadLeft)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingLeft),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingLeft)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveLeft),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveLeft)
             });
 
             gamePadCommands.AddCommands(new GamePadButtonCommand(Buttons.DPadRight)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingRight),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingRight)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveRight),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveRight)
             });
 
             gamePadCommands.AddCommands(new GamePadButtonCommand(Buttons.DPadUp)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingUp),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingUp)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveUp),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveUp)
             });
 
             gamePadCommands.AddCommands(new GamePadButtonCommand(Buttons.RightShoulder)
@@ -342,27 +341,27 @@ namespace Cylarel.Digger
         {
             Panel.AddKeyboardCommands(new KeyboardCommands(Keys.A)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingLeft),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingLeft)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveLeft),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveLeft)
             });
             Panel.AddKeyboardCommands(new KeyboardCommands(Keys.W)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingUp),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingUp)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveUp),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveUp)
             });
             Panel.AddKeyboardCommands(new KeyboardCommands(Keys.D)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingRight),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingRight)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveRight),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveRight)
             });
             Panel.AddKeyboardCommands(new KeyboardCommands(Keys.S)
             {
-                PressedCommand = CreateDiggerCommand(PlayerAction.StartMovingDown),
-                ReleasedCommand = CreateDiggerCommand(PlayerAction.StopMoving),
-                HoldCommand = CreateDiggerCommand(PlayerAction.StartMovingDown)
+                PressedCommand = CreateDiggerCommand(PlayerAction.MoveDown),
+                ReleasedCommand = CreateDiggerCommand(PlayerAction.ClearMovememtDirection),
+                HoldCommand = CreateDiggerCommand(PlayerAction.MoveDown)
             });
 
             Panel.AddKeyboardCommands(new KeyboardCommands(Keys.Space)

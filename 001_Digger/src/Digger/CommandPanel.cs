@@ -8,7 +8,6 @@ namespace Cylarel.Digger
     using Microsoft.Xna.Framework;
     using VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment;
     using HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment;
-    using FieldGamesCommonUI.Common;
 
     public class CommandPanel : DockedPanelRenderer
     {
@@ -18,8 +17,8 @@ namespace Cylarel.Digger
             {
                 Background = new SolidColorBrush(Color.Green),
             },
-            HorizontalAlignment = HorizontalAlignment.Center,
-            VerticalAlignment = VerticalAlignment.Center,
+            HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+            VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center,
         };
 
         public CommandPanel(DiggerGame game)
@@ -78,7 +77,7 @@ namespace Cylarel.Digger
                 },
                 TopLevelCommandsExecutor = topLevelExecutor,
                 HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
-                VerticalAlignment = VerticalAlignment.Center,
+                VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center,
             };
         }
     }

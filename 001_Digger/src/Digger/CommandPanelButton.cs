@@ -2,7 +2,6 @@ namespace Cylarel.Digger
 {
     using FieldGamesCommonUI;
     using FieldGamesCommonUI.Controls;
-    using FieldGamesCommonUI.Common;
 
     public class CommandPanelButton : Button
     {

@@ -20,7 +20,7 @@ namespace Cylarel.Digger
             if (updateParameters is string action)
             {
                 // animation for shot
-                if (action == PlayerAction.Shoot.ToString())
+                if (action == PlayerAction.Fire.ToString())
                 {
                     this.AnimationState.SetAnimation(1, "shoot", false);
                 }

@@ -11,7 +11,7 @@ namespace Cylarel
     {
         #region Constructors
 
-        public Rect(double x, double y, double width, double height)
+        public Rect(float x, float y, float width, float height)
         {
             X = x;
             Y = y;
@@ -25,7 +25,7 @@ namespace Cylarel
         }
 
         public Rect(Position location, Size size)
-            : this(location.X, location.Y, size.Width, size.Height)
+            : this((float)location.X, (float)location.Y, size.Width, size.Height)
         {
         }
 
@@ -44,15 +44,15 @@ namespace Cylarel
 
         public static Rect Empty => new Rect(0, 0, 0, 0);
 
-        public double Bottom => Y + Height;
+        public float Bottom => Y + Height;
 
-        public Vector2 BottomLeft => new Vector2((float)Left, (float)Bottom);
+        public Vector2 BottomLeft => new Vector2(Left, Bottom);
 
-        public Vector2 BottomRight => new Vector2((float)Right, (float)Bottom);
+        public Vector2 BottomRight => new Vector2(Right, Bottom);
 
-        public Vector2 Center => new Vector2((float)(X + Width / 2), (float)(Y + Height / 2));
+        public Vector2 Center => new Vector2(X + Width / 2, Y + Height / 2);
 
-        public double Height { get; set; }
+        public float Height { get; set; }
 
         public bool IsEmpty => X == 0 && Y == 0 && Width == 0 && Height == 0;
 
@@ -61,11 +61,11 @@ namespace Cylarel
         /// </summary>
         public bool IsValid => Size.IsValid;
 
-        public double Left => X;
+        public float Left => X;
 
         public Vector2 Location
         {
-            get { return new Vector2((float)X, (float)Y); }
+            get { return new Vector2(X, Y); }
             set
             {
                 X = value.X;
@@ -73,7 +73,7 @@ namespace Cylarel
             }
         }
 
-        public double Right => X + Width;
+        public float Right => X + Width;
 
         public Size Size
         {
@@ -85,17 +85,17 @@ namespace Cylarel
             }
         }
 
-        public double Top => Y;
+        public float Top => Y;
 
-        public Vector2 TopLeft => new Vector2((float)Left, (float)Top);
+        public Vector2 TopLeft => new Vector2(Left, Top);
 
-        public Vector2 TopRight => new Vector2((float)Right, (float)Top);
+        public Vector2 TopRight => new Vector2(Right, Top);
 
-        public double Width { get; set; }
+        public float Width { get; set; }
 
-        public double X { get; set; }
+        public float X { get; set; }
 
-        public double Y { get; set; }
+        public float Y { get; set; }
 
         #endregion Properties
 
@@ -184,8 +184,8 @@ namespace Cylarel
 
         private Rect Deflate(double share)
         {
-            var dx = Width * share / 2;
-            var dy = Height * share / 2;
+            var dx = (float)(Width * share / 2);
+            var dy = (float)(Height * share / 2);
             return new Rect(X + dx, Y + dy, Width - 2 * dx, Height - 2 * dy);
         }
 

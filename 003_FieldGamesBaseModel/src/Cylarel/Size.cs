@@ -11,8 +11,8 @@ namespace Cylarel
 
         public Size(double width, double height)
         {
-            Width = width;
-            Height = height;
+            Width = (float)width;
+            Height = (float)height;
         }
 
         #endregion Constructors
@@ -24,7 +24,7 @@ namespace Cylarel
         /// </summary>
         public static Size Empty => new Size(0, 0);
 
-        public double Height { get; set; }
+        public float Height { get; set; }
 
         /// <summary>
         /// True when both the width and the height are zero.
@@ -34,9 +34,9 @@ namespace Cylarel
         /// <summary>
         /// True when both the width and the height are finite and greater than zero.
         /// </summary>
-        public bool IsValid => Width > 0 && Height > 0 && !double.IsInfinity(Width) && !double.IsInfinity(Height);
+        public bool IsValid => Width > 0 && Height > 0 && !float.IsInfinity(Width) && !float.IsInfinity(Height);
 
-        public double Width { get; set; }
+        public float Width { get; set; }
 
         #endregion Properties
 

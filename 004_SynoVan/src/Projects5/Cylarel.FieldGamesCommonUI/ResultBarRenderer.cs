@@ -12,17 +12,17 @@ namespace Cylarel.FieldGamesCommonUI
     {
         private readonly TextBlock titleText = new TextBlock
                                                    {
-                                                       HorizontalAlignment = HorizontalAlignment.Center
+                                                       HorizontalAlignment = Controls.HorizontalAlignment.Center
                                                    };
 
         private readonly TextBlock nameText = new TextBlock
                                                   {
-                                                      HorizontalAlignment = HorizontalAlignment.Center
+                                                      HorizontalAlignment = Controls.HorizontalAlignment.Center
                                                   };
 
         private readonly TextBlock valueText = new TextBlock
                                                    {
-                                                       HorizontalAlignment = HorizontalAlignment.Center
+                                                       HorizontalAlignment = Controls.HorizontalAlignment.Center
                                                    };
 
         private readonly RectangleRenderer scoreBar = new RectangleRenderer();

@@ -86,6 +86,7 @@ namespace Cylarel.FieldGamesCommonUI
 
         public void LoadResources()
         {
+            PlatformSpecificExtensions.LoadFont(Content);
             foreach (var element in EnumerateRenderers(true, true))
             {
                 element.Style?.LoadResources(this);

@@ -12,7 +12,7 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
     {
         public ResultListRenderer(BaseAnimatedGameModel gameModel)
         {
-            var clearResultsButtonText = new TextBlock() {HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center};
+            var clearResultsButtonText = new TextBlock() {HorizontalAlignment = Controls.HorizontalAlignment.Center, VerticalAlignment = Controls.VerticalAlignment.Center};
             clearResultsListButton.Children.Add(clearResultsButtonText);
             clearResultsListButton.Command = new GameObjectCommand() { Id = "ClearResultsList", Executor = this};
             clearResultsListButton.Command.CommandParameters = "ClearResultsList";
@@ -45,7 +45,7 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
                     Children.Add(resultItem);
 
                 }
-                InvalidateMeasure(raiseEvent: false);
+                InvalidateMeasure(false);
             }
         }
 
@@ -204,6 +204,6 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
 
         private readonly BaseAnimatedGameModel gameModel;
         private readonly Button clearResultsListButton = new Button();
-        private readonly TextBlock headerText = new TextBlock() { DesiredLocation = new Vector2(0, 0), HorizontalAlignment = HorizontalAlignment.Center, Text = "Best results" };
+        private readonly TextBlock headerText = new TextBlock() { DesiredLocation = new Vector2(0, 0), HorizontalAlignment = Controls.HorizontalAlignment.Center, Text = "Best results" };
     }
 }

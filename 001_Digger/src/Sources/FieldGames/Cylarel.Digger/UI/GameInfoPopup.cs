@@ -33,8 +33,8 @@ namespace Cylarel.Digger.Popups
             {
                 Background = new SolidColorBrush(Color.Green)
             },
-            HorizontalAlignment = HorizontalAlignment.Center,
-            VerticalAlignment = VerticalAlignment.Bottom
+            HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+            VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Bottom
         };
 
         private readonly TextBlock clickToContinue;
@@ -46,8 +46,8 @@ namespace Cylarel.Digger.Popups
                 Background = new SolidColorBrush(Color.Green),
                 Orientation = Orientation.Vertical
             },
-            HorizontalAlignment = HorizontalAlignment.Center,
-            VerticalAlignment = VerticalAlignment.Bottom
+            HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
+            VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Bottom
         };
 
         #endregion
@@ -69,7 +69,7 @@ namespace Cylarel.Digger.Popups
                 ImageSizeMultiplier = new Size(1, 1),
                 ShiftOfTheItemsList = new Vector2(0, 0)
             };
-            headerDescription.HorizontalAlignment = HorizontalAlignment.Center;
+            headerDescription.HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center;
 
             Children.Add(headerDescription);
             buttonsStackPanel.Style.Margin = new Thickness(3 * Style.StrokeThickness, 0, 3 * Style.StrokeThickness, Style.StrokeThickness);
@@ -87,7 +87,7 @@ namespace Cylarel.Digger.Popups
             bottomStackPanel.Children.Add(clickToContinue = new TextBlock
             {
                 DesiredSize = new Size(DesiredSize.Width - Style.StrokeThickness, 0.045),
-                HorizontalAlignment = HorizontalAlignment.Center,
+                HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
                 Style = new TextBlockStyle
                 {
                     FontSize = 0.006,
@@ -196,9 +196,9 @@ namespace Cylarel.Digger.Popups
             };
             button.Children.Add(new TextBlock
             {
-                HorizontalAlignment = HorizontalAlignment.Center,
+                HorizontalAlignment = FieldGamesCommonUI.Controls.HorizontalAlignment.Center,
                 Style = buttonTextStyle,
-                VerticalAlignment = VerticalAlignment.Middle
+                VerticalAlignment = FieldGamesCommonUI.Controls.VerticalAlignment.Center
             });
             return button;
         }

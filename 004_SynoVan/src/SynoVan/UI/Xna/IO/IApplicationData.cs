@@ -1,0 +1,12 @@
+namespace Cylarel.FieldGamesCommonUI.IO
+{
+    /// <summary>
+    /// The storage folders of the application.
+    /// </summary>
+    public interface IApplicationData
+    {
+        IStorageFolder LocalFolder { get; }
+
+        IStorageFolder RoamingFolder { get; }
+    }
+}
