@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Cylarel;
 using Cylarel.Digger.Engine;
 using Cylarel.FieldGamesBaseModel;
@@ -154,7 +155,8 @@ namespace Digger.Tests
         [Fact]
         public void SoundsQueuedByTheModelArePlayedThroughThePanelOnlyWhenSoundIsOn()
         {
-            Environment.SetEnvironmentVariable("ALSOFT_DRIVERS", "null");
+            // OpenAL reads the native environment: no sound card here, so mix to nothing.
+            setenv("ALSOFT_DRIVERS", "null", 0);
             var content = new ContentManager(new GameServiceContainer(), ContentFolder());
             var panel = new GameFieldPanel { Model = new GameFieldModel(new GameSettings()) };
             panel.SoundFiles["DiggerDies"] = content.Load<Song>("DiggerDies");
@@ -176,6 +178,9 @@ namespace Digger.Tests
             animator.Render(panel, null, new GameTime());
             Assert.Equal(MediaState.Stopped, MediaPlayer.State);
         }
+
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
 
         private static void AssertRect(double x, double y, double width, double height, UIElementRenderer renderer)
         {

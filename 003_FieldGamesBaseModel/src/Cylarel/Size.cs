@@ -32,9 +32,9 @@ namespace Cylarel
         public bool IsEmpty => Width == 0 && Height == 0;
 
         /// <summary>
-        /// True when both the width and the height are finite and greater than zero.
+        /// True when both the width and the height are finite numbers, zero or greater.
         /// </summary>
-        public bool IsValid => Width > 0 && Height > 0 && !float.IsInfinity(Width) && !float.IsInfinity(Height);
+        public bool IsValid => Width >= 0 && Height >= 0 && !float.IsInfinity(Width) && !float.IsInfinity(Height);
 
         public float Width { get; set; }
 
