@@ -20,6 +20,7 @@ namespace AndroidHost
             var instrumentation = new Instrumentation();
             instrumentation.CallActivityOnCreate(activity, null);
             instrumentation.CallActivityOnStop(activity);
+            Console.WriteLine($"[Android] {activityType.Name} stopped");
         }
     }
 }

@@ -35,6 +35,11 @@ namespace Spine
         internal float[] WorldVertices { get; } = new float[8];
 
         /// <summary>
+        /// The corners of the data's bounding box attachment (or of the box) as of the last <see cref="UpdateWorldTransform"/>.
+        /// </summary>
+        internal float[] BoundsVertices { get; } = new float[8];
+
+        /// <summary>
         /// Sets the skin with the given name; throws when the data has none of that name.
         /// </summary>
         public void SetSkin(string skinName)
@@ -43,7 +48,8 @@ namespace Spine
         }
 
         /// <summary>
-        /// Computes the box corners: the data's size scaled, rotated by the root bone (degrees) and placed at X, Y.
+        /// Computes the box corners: the data's size (and its bounding box) scaled, rotated by the root bone (degrees)
+        /// and placed at X, Y.
         /// </summary>
         public void UpdateWorldTransform()
         {
@@ -59,6 +65,14 @@ namespace Spine
                 var y = i < 2 ? -halfHeight : halfHeight;
                 WorldVertices[i * 2] = X + x * cos - y * sin;
                 WorldVertices[i * 2 + 1] = Y + x * sin + y * cos;
+                if (Data.BoundingBox != null)
+                {
+                    x = Data.BoundingBox[i * 2] * ScaleX;
+                    y = Data.BoundingBox[i * 2 + 1] * ScaleY;
+                }
+
+                BoundsVertices[i * 2] = X + x * cos - y * sin;
+                BoundsVertices[i * 2 + 1] = Y + x * sin + y * cos;
             }
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime (spine-csharp): skeleton bounds. Only the members that the Digger code calls: the
-// one bounding polygon is the skeleton's box (its position and the data's size, scaled and rotated).
+// one bounding polygon is the data's bounding box attachment, else the skeleton's box, placed, scaled and rotated.
 using System;
 
 namespace Spine
@@ -34,7 +34,7 @@ namespace Spine
         /// </summary>
         public void Update(Skeleton skeleton, bool updateAabb)
         {
-            Array.Copy(skeleton.WorldVertices, box.Vertices, box.Count);
+            Array.Copy(skeleton.BoundsVertices, box.Vertices, box.Count);
             Polygons.Count = BoundingBoxes.Count = 1;
 
             if (updateAabb)

@@ -2,6 +2,7 @@
 // code calls: the skeleton JSON is read for the size, the skin names and the animation names.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace Spine
@@ -18,6 +19,11 @@ namespace Spine
         internal Atlas Atlas { get; set; }
 
         internal List<Skin> Skins { get; } = new List<Skin>();
+
+        /// <summary>
+        /// The four corners (x, y pairs, around the skeleton's origin) of the data's bounding box attachment, or null.
+        /// </summary>
+        internal float[] BoundingBox { get; set; }
 
         internal List<Animation> Animations { get; } = new List<Animation>();
 
@@ -82,6 +88,16 @@ namespace Spine
                     foreach (var skin in skins.EnumerateArray())
                     {
                         data.Skins.Add(new Skin { Name = skin.GetProperty("name").GetString() });
+                        if (skin.TryGetProperty("attachments", out var slots))
+                        {
+                            foreach (var attachment in slots.EnumerateObject().SelectMany(slot => slot.Value.EnumerateObject()))
+                            {
+                                if (attachment.Value.TryGetProperty("type", out var type) && type.GetString() == "boundingbox")
+                                {
+                                    data.BoundingBox = attachment.Value.GetProperty("vertices").EnumerateArray().Select(v => v.GetSingle() * Scale).ToArray();
+                                }
+                            }
+                        }
                     }
                 }
 

@@ -163,52 +163,33 @@ namespace Digger.Tests
     }
 
     /// <summary>
-    /// A MonoGame graphics device (in a window under Xvfb) on a thread of its own, as MonoGame wants all
-    /// graphics calls on the thread that made the device, and a game panel that draws with it.
+    /// The one thread of the test run that makes MonoGame calls: MonoGame takes the first thread that uses it for
+    /// its UI thread and refuses graphics calls from any other.
     /// </summary>
-    public sealed class GraphicsFixture : IDisposable
+    public static class GraphicsThread
     {
-        private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
 
-        private readonly Thread thread;
-
-        public GraphicsFixture()
+        static GraphicsThread()
         {
-            thread = new Thread(() =>
+            new Thread(() =>
             {
-                using (var game = new Game())
+                foreach (var action in Work.GetConsumingEnumerable())
                 {
-                    var graphics = new GraphicsDeviceManager(game);
-                    ((IGraphicsDeviceManager)graphics).CreateDevice();
-                    game.Content.RootDirectory = FindContentFolder();
-                    Panel = new FreeGamePanel { Graphics = graphics, Content = game.Content };
-                    PlatformSpecificExtensions.LoadFont(game.Content);
-                    foreach (var action in work.GetConsumingEnumerable())
-                    {
-                        action();
-                    }
+                    action();
                 }
-            });
-            thread.Start();
-        }
-
-        public FreeGamePanel Panel { get; private set; }
-
-        public void Dispose()
-        {
-            work.CompleteAdding();
-            thread.Join();
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
-        /// Runs the action on the graphics thread and waits for it.
+        /// Runs the action on the thread and waits for it.
         /// </summary>
-        public void Run(Action action)
+        public static void Run(Action action)
         {
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
-                work.Add(() =>
+                Work.Add(() =>
                 {
                     try
                     {
@@ -231,6 +212,40 @@ namespace Digger.Tests
                 ExceptionDispatchInfo.Capture(error).Throw();
             }
         }
+    }
+
+    /// <summary>
+    /// A MonoGame graphics device (in a window under Xvfb) on a thread of its own, as MonoGame wants all
+    /// graphics calls on the thread that made the device, and a game panel that draws with it.
+    /// </summary>
+    public sealed class GraphicsFixture : IDisposable
+    {
+        private Game game;
+
+        public GraphicsFixture()
+        {
+            Run(() =>
+            {
+                game = new Game();
+                var graphics = new GraphicsDeviceManager(game);
+                ((IGraphicsDeviceManager)graphics).CreateDevice();
+                game.Content.RootDirectory = FindContentFolder();
+                Panel = new FreeGamePanel { Graphics = graphics, Content = game.Content };
+                PlatformSpecificExtensions.LoadFont(game.Content);
+            });
+        }
+
+        public FreeGamePanel Panel { get; private set; }
+
+        public void Dispose()
+        {
+            Run(() => game.Dispose());
+        }
+
+        /// <summary>
+        /// Runs the action on the graphics thread and waits for it.
+        /// </summary>
+        public void Run(Action action) => GraphicsThread.Run(action);
 
         private static string FindContentFolder()
         {

@@ -166,7 +166,7 @@ namespace Cylarel.FieldGamesCommonUI.IO
             {
                 lock (writeSyncRoot)
                 {
-                    while (writeQueue.Count == 0)
+                    while (writeQueue.Count == 0 && writingThreadAlive)
                     {
                         Monitor.Wait(writeSyncRoot);
                     }

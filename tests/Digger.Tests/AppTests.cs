@@ -1,0 +1,144 @@
+using System.Linq;
+using Cylarel.Digger;
+using Cylarel.Digger.Engine;
+using Cylarel.Digger.Popups;
+using Cylarel.FieldGamesBaseModel;
+using Cylarel.FieldGamesCommonUI;
+using Cylarel.FieldGamesCommonUI.Controls;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+namespace Digger.Tests
+{
+    /// <summary>
+    /// The app as a player runs it (under xvfb-run, with xdotool for the keys).
+    /// </summary>
+    [Collection("Graphics")]
+    public class AppTests
+    {
+        [Fact]
+        public void StartShowsLevelOneWithItsPanelsAndTheInfoPopupAndAClickStartsPlay()
+        {
+            using (var app = new AppHarness())
+            {
+                Assert.Equal(1, app.Model.Level.Id);
+                Assert.Equal(4, app.Panel.DockedPanels.Count);
+                Assert.All(app.Panel.DockedPanels, p => Assert.True(p.IsArrangeValid));
+                Assert.True(app.Model.IsPaused);
+                Assert.Equal(Visibility.Visible, app.Popup<GameInfoPopup>().Visibility);
+                Assert.Contains("[Ads] Banner", app.Output);
+
+                app.Click(app.Popup<GameInfoPopup>());
+
+                Assert.False(app.Model.IsPaused);
+                Assert.Equal(Visibility.Hidden, app.Popup<GameInfoPopup>().Visibility);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+            }
+        }
+
+        [Fact]
+        public void KeysMoveTheDiggerFireAndPauseResumeAndReload()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Click(app.Popup<GameInfoPopup>());
+                var start = app.Digger.Cell;
+
+                app.HoldKey("a", 80);
+                Assert.True(app.Digger.Cell.Column < start.Column);
+
+                app.Frames(240);
+                app.HoldKey("space", 2);
+                Assert.Single(app.Model.AllObjects.OfType<Bullet>());
+
+                app.HoldKey("p", 2);
+                Assert.True(app.Model.IsPaused);
+                Assert.Equal(Visibility.Visible, app.Popup<GameInfoPopup>().Visibility);
+                app.HoldKey("o", 2);
+                Assert.False(app.Model.IsPaused);
+
+                app.HoldKey("r", 2);
+                Assert.Equal(start, app.Digger.Cell);
+            }
+        }
+
+        [Fact]
+        public void CommandPanelButtonsAndTheOnScreenControllerActByMouse()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Click(app.Popup<GameInfoPopup>());
+                var start = app.Digger.Cell;
+                var controller = app.Popup<VirtualGameController>();
+                Assert.Equal(Visibility.Visible, controller.Visibility);
+
+                var right = controller.Location + new Microsoft.Xna.Framework.Vector2(controller.Size.Width * 5 / 6, controller.Size.Height / 2);
+                var region = app.Panel.GetRegionByLocation(right);
+                app.Run(() => new Cylarel.FieldGamesCommonUI.Input.MouseCommandManager().ExecuteCommand(app.Panel, region.Owner, region.PointerPressedCommand));
+                app.Frames(80);
+                app.Run(() => new Cylarel.FieldGamesCommonUI.Input.MouseCommandManager().ExecuteCommand(app.Panel, region.Owner, region.PointerReleasedCommand));
+                app.Frames(70);
+                Assert.True(app.Digger.Cell.Column > start.Column);
+
+                var commandPanel = app.Panel.DockedPanels.OfType<CommandPanel>().Single();
+                var pauseButton = commandPanel.Children.SelectMany(c => c.Children).OfType<Button>().First(b => b.Command == MainCommands.PauseCommand);
+                app.Click(pauseButton);
+
+                Assert.True(app.Model.IsPaused);
+                Assert.Equal(Visibility.Visible, app.Popup<GameInfoPopup>().Visibility);
+            }
+        }
+
+        [Fact]
+        public void EnemiesFromTheNestGetTheirAnimatorsAndChase()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Click(app.Popup<GameInfoPopup>());
+                for (var i = 0; i < 30 && !app.Model.AllObjects.OfType<Enemy>().Any(); i++)
+                {
+                    app.Frames(30);
+                }
+
+                app.Frames(150);
+                var enemy = app.Model.AllObjects.OfType<Enemy>().First();
+                Assert.IsType<EnemyAnimator>(enemy.Animator);
+                Assert.NotEqual(app.Model.Level.NestList[0], enemy.Cell);
+            }
+        }
+
+        [Fact]
+        public void TheLastEmeraldShowsTheNextLevelPopupWhoseClickStartsLevelTwoWhichTheNextStartRestores()
+        {
+            string dataFolder;
+            using (var app = new AppHarness())
+            {
+                dataFolder = app.DataFolder;
+                app.Click(app.Popup<GameInfoPopup>());
+                app.Run(() =>
+                {
+                    foreach (var emerald in app.Model.AllObjects.OfType<Emerald>().ToList())
+                    {
+                        app.Model.AddObjectToDestroy(emerald);
+                    }
+                });
+                app.Frames(5);
+
+                Assert.Equal(Visibility.Visible, app.Popup<NextLevel>().Visibility);
+                Assert.Contains("[Analytics] level_up", app.Output);
+
+                app.Click(app.Popup<NextLevel>());
+
+                Assert.Equal(2, app.Model.Level.Id);
+                Assert.False(app.Model.IsPaused);
+                Assert.NotEmpty(app.Model.AllObjects.OfType<Emerald>());
+            }
+
+            using (var app = new AppHarness(dataFolder))
+            {
+                Assert.Equal(2, app.Model.Level.Id);
+                Assert.Equal(4, app.Model.AvailablePlayerObjects);
+            }
+        }
+    }
+}
