@@ -15,20 +15,12 @@ namespace Cylarel.Digger
         {
             public const int ApplicationName = 0x7f0b0000;
             public const int BestResultsCountText = 0x7f0b001d;
-            public const int BonusText = 0x7f0b0001;
             public const int ClearResultsText = 0x7f0b0002;
             public const int ClickHearToContinueText = 0x7f0b0003;
-            public const int DiggerText = 0x7f0b0004;
-            public const int EmeraldText = 0x7f0b0005;
-            public const int GoldText = 0x7f0b0006;
             public const int HeaderText = 0x7f0b0007;
             public const int HelpButtonText = 0x7f0b0008;
-            public const int HelpText = 0x7f0b0009;
-            public const int HobbinText = 0x7f0b000a;
             public const int LevelText = 0x7f0b000b;
-            public const int LivesText = 0x7f0b000c;
             public const int NextLevelText = 0x7f0b000d;
-            public const int NobbinText = 0x7f0b000e;
             public const int PlaySoundText = 0x7f0b000f;
             public const int RateGame = 0x7f0b0010;
             public const int RestartButtonText = 0x7f0b0011;
