@@ -20,8 +20,10 @@ using Xunit;
 namespace Digger.Tests
 {
     /// <summary>
-    /// The SynoVan UI core (layout, input, storage, sound) joined with the game model as DiggerGame joins them.
+    /// The SynoVan UI core (layout, input, storage, sound) joined with the game model as DiggerGame joins them. In the
+    /// "Graphics" collection, as the app tests share its data folder setting, its writer thread and its sound device.
     /// </summary>
+    [Collection("Graphics")]
     public class SynoVanCoreTests
     {
         [Theory]
