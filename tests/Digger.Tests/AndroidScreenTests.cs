@@ -56,7 +56,7 @@ namespace Digger.Tests
         }
 
         [Fact]
-        public void AtGameOverTheNameDialogPutsTheResultIntoTheListAndOnTheChampionBarAndCancelKeepsTheList()
+        public void AtGameOverTheNameDialogPutsTheResultIntoTheListAndOnTheChampionBarCancelKeepsTheListAndClearEmptiesIt()
         {
             using (var app = new AppHarness())
             {
@@ -75,6 +75,9 @@ namespace Digger.Tests
 
                 Assert.Single(app.Model.Results);
                 Assert.Contains("[Android] Dialog: Enter your name", app.Output);
+
+                app.Click(app.Popup<GameInfoPopup>().ResultListRenderer.Children.OfType<Button>().Single());
+                Assert.Empty(app.Model.Results);
             }
         }
 
