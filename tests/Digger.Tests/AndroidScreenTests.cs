@@ -158,8 +158,9 @@ namespace Digger.Tests
                 app.Game.Execute(MainCommands.RestartGameCommand);
                 app.Model.IncreaseScore(score);
             });
-            while (app.Model.IsPaused == false)
+            for (var death = 0; app.Model.IsPaused == false; death++)
             {
+                Assert.True(death < 10, "the game did not end");
                 app.Run(() =>
                 {
                     app.Game.Execute(MainCommands.ContinueCommand);

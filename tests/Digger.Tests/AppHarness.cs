@@ -10,6 +10,7 @@ using Cylarel.FieldGamesCommonUI.Controls;
 using Cylarel.FieldGamesCommonUI.Input;
 using Cylarel.FieldGamesCommonUI.IO;
 using Microsoft.Xna.Framework;
+using Xunit;
 
 namespace Digger.Tests
 {
@@ -129,7 +130,7 @@ namespace Digger.Tests
             var window = Game.Window.ClientBounds;
             using (var process = Process.Start("xdotool", $"mousemove {window.X + 1} {window.Y + 1} {arguments}"))
             {
-                process.WaitForExit();
+                Assert.True(process.WaitForExit(10000), "xdotool " + arguments);
             }
         }
     }

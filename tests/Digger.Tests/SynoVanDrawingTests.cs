@@ -204,7 +204,10 @@ namespace Digger.Tests
                         done.Set();
                     }
                 });
-                done.Wait();
+                if (!done.Wait(TimeSpan.FromMinutes(2)))
+                {
+                    throw new TimeoutException("The graphics thread did not finish its work in two minutes.");
+                }
             }
 
             if (error != null)
