@@ -193,13 +193,7 @@ namespace Digger.Tests
         public void WithNoLifeLeftTheModelAsksForANameAndKeepsTheTenBestResults()
         {
             var game = new EngineHarness(Quiet + Slow, "..............E", "", "", "", "D.........");
-            var results = new ResultCollection();
-            for (var i = 1; i <= 10; i++)
-            {
-                results.Add(new Result { Name = "Player" + i, Score = i * 100 });
-            }
-
-            game.Model.LoadResults(results.ToStoreString());
+            game.Model.LoadResults(TenResults());
             game.Model.RequestUserName += (sender, args) =>
             {
                 args.UserName = "Jürgen";
@@ -227,13 +221,7 @@ namespace Digger.Tests
         public void AScoreBelowTheTenBestEndsTheGameWithoutAskingForAName()
         {
             var game = new EngineHarness(Quiet + Slow, "..............E", "", "", "", "D.........");
-            var results = new ResultCollection();
-            for (var i = 1; i <= 10; i++)
-            {
-                results.Add(new Result { Name = "Player" + i, Score = i * 100 });
-            }
-
-            game.Model.LoadResults(results.ToStoreString());
+            game.Model.LoadResults(TenResults());
             var asked = false;
             game.Model.RequestUserName += (sender, args) => asked = true;
 
@@ -304,6 +292,20 @@ namespace Digger.Tests
 
             Assert.Equal("Ёжик 'Jürgen'", restored.Single().Name);
             Assert.Equal(1234, restored.Single().Score);
+        }
+
+        /// <summary>
+        /// Ten best results, scored 100 to 1000.
+        /// </summary>
+        private static string TenResults()
+        {
+            var results = new ResultCollection();
+            for (var i = 1; i <= 10; i++)
+            {
+                results.Add(new Result { Name = "Player" + i, Score = i * 100 });
+            }
+
+            return results.ToStoreString();
         }
 
         private const string Slow = " HobbinToNobbinTransformTime=\"00:10:00\" NobbinToHobbinTransformTime=\"00:10:00\"";

@@ -11,7 +11,8 @@ using Xunit;
 namespace Digger.Tests
 {
     /// <summary>
-    /// Library calls that the Digger game itself does not make: the platform-game base and the touch pad.
+    /// Library calls that the Digger game itself does not make: the platform-game base and the touch pad
+    /// (the plain controls are drawn in SynoVanDrawingTests).
     /// </summary>
     public class LibraryTests
     {
@@ -122,87 +123,6 @@ namespace Digger.Tests
             protected override void OnMoved(Microsoft.Xna.Framework.Vector2 delta) => Events.Add($"moved {delta.X},{delta.Y}");
 
             protected override void OnReleased() => Events.Add("released");
-        }
-    }
-
-    /// <summary>
-    /// The plain controls drawn by their renderers (under xvfb-run).
-    /// </summary>
-    [Collection("Graphics")]
-    public class ControlRenderTests : IClassFixture<GraphicsFixture>
-    {
-        private readonly GraphicsFixture graphics;
-
-        public ControlRenderTests(GraphicsFixture graphics)
-        {
-            this.graphics = graphics;
-        }
-
-        [Fact]
-        public void RectangleEllipseImageAndCheckBoxDrawWhatTheyHold()
-        {
-            var red = new Microsoft.Xna.Framework.Color(200, 0, 0);
-            var rectangle = Render(new RectangleRenderer { Style = new RectangleStyle { Background = new Cylarel.FieldGamesCommonUI.Media.SolidColorBrush(red) } });
-            Assert.Equal(red, rectangle[0]);
-            Assert.Equal(red, rectangle[Center]);
-
-            var ellipse = Render(new EllipseRenderer { Style = new RectangleStyle { Background = new Cylarel.FieldGamesCommonUI.Media.SolidColorBrush(red) } });
-            Assert.Equal(0, ellipse[0].A);
-            Assert.Equal(red, ellipse[Center]);
-
-            Microsoft.Xna.Framework.Graphics.Texture2D texture = null;
-            graphics.Run(() =>
-            {
-                texture = new Microsoft.Xna.Framework.Graphics.Texture2D(graphics.Panel.Graphics.GraphicsDevice, 1, 1);
-                texture.SetData(new[] { Microsoft.Xna.Framework.Color.Lime });
-            });
-            var image = Render(new Image { Texture = texture, Style = new ControlStyle() });
-            Assert.Equal(Microsoft.Xna.Framework.Color.Lime, image[Center]);
-
-            var style = new CheckBoxStyle("Winner", "Looser");
-            graphics.Run(() => style.LoadResources(graphics.Panel));
-            var checkedImage = new Microsoft.Xna.Framework.Color[1];
-            var uncheckedImage = new Microsoft.Xna.Framework.Color[1];
-            graphics.Run(() =>
-            {
-                style.CheckedImage.GetData(0, new Microsoft.Xna.Framework.Rectangle(1, 1, 1, 1), checkedImage, 0, 1);
-                style.UncheckedImage.GetData(0, new Microsoft.Xna.Framework.Rectangle(1, 1, 1, 1), uncheckedImage, 0, 1);
-            });
-            Assert.Equal(checkedImage[0], Render(new CheckBoxRenderer { IsChecked = true, Style = style })[Center]);
-            Assert.Equal(uncheckedImage[0], Render(new CheckBoxRenderer { IsChecked = false, Style = style })[Center]);
-        }
-
-        private const int Width = 64;
-
-        private const int Center = 16 * Width + 32;
-
-        /// <summary>
-        /// Lays the control out over a 64 x 32 canvas and draws it into a texture of that size.
-        /// </summary>
-        private Microsoft.Xna.Framework.Color[] Render(ControlRenderer control)
-        {
-            var pixels = new Microsoft.Xna.Framework.Color[Width * 32];
-            graphics.Run(() =>
-            {
-                var panel = graphics.Panel;
-                var device = panel.Graphics.GraphicsDevice;
-                panel.Canvas.Size = new Size(Width, 32);
-                control.DesiredSize = new Size(1, 1);
-                control.Measure(panel, panel.Canvas.Size);
-                control.Arrange(panel, panel.Canvas.Size);
-                using (var target = new Microsoft.Xna.Framework.Graphics.RenderTarget2D(device, Width, 32))
-                using (var spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(device))
-                {
-                    device.SetRenderTarget(target);
-                    device.Clear(Microsoft.Xna.Framework.Color.Transparent);
-                    spriteBatch.Begin();
-                    control.Render(panel, spriteBatch, new Microsoft.Xna.Framework.GameTime());
-                    spriteBatch.End();
-                    device.SetRenderTarget(null);
-                    target.GetData(pixels);
-                }
-            });
-            return pixels;
         }
     }
 }
