@@ -28,6 +28,12 @@ namespace Digger.Tests
                 Assert.Equal(Visibility.Visible, app.Popup<GameInfoPopup>().Visibility);
                 Assert.Contains("[Ads] Banner", app.Output);
 
+                // The field starts where the command panel ends, and its last row ends within the back buffer.
+                var commandPanel = app.Panel.DockedPanels.OfType<CommandPanel>().Single();
+                var fieldTop = ((BaseAnimator)app.Digger.Animator).AnimationMeasure.ViewportLocation.Y;
+                Assert.Equal(commandPanel.Location.Y + commandPanel.Size.Height, fieldTop, 0.5f);
+                Assert.InRange(fieldTop + app.Model.Height * app.Panel.CellSize.Height, 0, app.Game.GraphicsDevice.PresentationParameters.BackBufferHeight + 0.5f);
+
                 app.Click(app.Popup<GameInfoPopup>());
 
                 Assert.False(app.Model.IsPaused);

@@ -28,7 +28,8 @@ namespace Cylarel.FieldGamesCommonUI
 
         internal virtual void Measure(BaseGamePanel gamePanel)
         {
-            ViewportLocation = gamePanel.Viewport.GetAbsoluteLocation(gamePanel.Canvas.Size);
+            ViewportLocation = gamePanel.Surface.GetAbsoluteLocation(gamePanel.Canvas.Size)
+                + gamePanel.Viewport.DesiredLocation * gamePanel.Canvas.GetAbsoluteSize(gamePanel.Canvas.Size).ToVector2();
         }
 
         #endregion Methods
