@@ -6,6 +6,8 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Cylarel;
+using Cylarel.Digger.Engine;
+using Cylarel.FieldGamesBaseModel;
 using Cylarel.FieldGamesCommonUI;
 using Cylarel.FieldGamesCommonUI.Controls;
 using Cylarel.FieldGamesCommonUI.Drawing;
@@ -368,6 +370,31 @@ namespace Digger.Tests
             var pixels = Draw(() => Utilities.CreateRectangleTexture(graphics.Panel, new Rect(0, 0, 100, 100), 0, new RectangleStyle { Background = brush }), out var width, out _);
             AssertColor(pixels[width * 5 + 20], pixels[width * 5 + 80]);
             Assert.True(pixels[width * 5 + 50].R > 200 && pixels[width * 95 + 50].B > 200);
+        }
+
+        [Fact]
+        public void AResultBarWithAMaxOfZeroIsEmptyForAScoreOfZeroAndFullForAScoreAboveIt()
+        {
+            var panel = new GameFieldPanel { Model = new GameFieldModel(new GameSettings()) };
+            var model = new ResultBarModel();
+            var bar = new ResultBarRenderer { Style = new DefaultResultBarStyle { Dock = Dock.Right }, Model = model };
+            panel.DockedPanels.Add(bar);
+            panel.Canvas.Size = new Size(800, 480);
+            var scoreBar = bar.Children.OfType<RectangleRenderer>().Single();
+
+            double ScoreBarHeight(int max, int value)
+            {
+                model.Max = max;
+                model.Value = value;
+                panel.InvalidateMeasure();
+                panel.UpdateLayout(panel);
+                return scoreBar.DesiredSize.Height;
+            }
+
+            var fullBar = ScoreBarHeight(25, 25);
+            Assert.True(fullBar > 0);
+            Assert.Equal(0, ScoreBarHeight(0, 0));
+            Assert.Equal(fullBar, ScoreBarHeight(0, 25), 6);
         }
 
         [Fact]

@@ -180,7 +180,7 @@ namespace Cylarel.FieldGamesCommonUI
 
             var maxValue = Model.Max;
             var maxSize = maxValue > 0 ? Math.Min(Model.Value, Model.Max) : Model.Value;
-            var barSize = maxSize * barContainerSize / maxValue;
+            var barSize = maxValue > 0 ? maxSize * barContainerSize / maxValue : maxSize > 0 ? barContainerSize : 0;
             barSize = Math.Max(barSize, 0);
 
             Rect scoreBarRect;
