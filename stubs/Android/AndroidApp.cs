@@ -51,16 +51,12 @@ namespace Android.App
             var lines = File.ReadAllLines("/proc/meminfo");
             long Kilobytes(string key) => long.Parse(lines.First(l => l.StartsWith(key + ":")).Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]);
             outInfo.AvailMem = Kilobytes("MemAvailable") * 1024;
-            outInfo.TotalMem = Kilobytes("MemTotal") * 1024;
         }
 
         public class MemoryInfo
         {
             /// <summary>Available memory in bytes.</summary>
             public long AvailMem { get; set; }
-
-            /// <summary>Total memory in bytes.</summary>
-            public long TotalMem { get; set; }
         }
     }
 
@@ -109,11 +105,6 @@ namespace Android.App
         public void SetContentView(View view)
         {
             ContentView = view;
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            SetResult(resultCode, null);
         }
 
         public void SetResult(Result resultCode, Intent data)
@@ -217,12 +208,8 @@ namespace Android.App
         {
             public Builder(Context context, int themeResId)
             {
-                Context = context;
-                ThemeResId = themeResId;
             }
 
-            public Context Context { get; }
-            public int ThemeResId { get; }
             public string Title { get; private set; }
             public string Message { get; private set; }
             public View View { get; private set; }

@@ -73,12 +73,7 @@ namespace Android.Content
     {
         public ComponentName(string package, string className)
         {
-            PackageName = package;
-            ClassName = className;
         }
-
-        public string PackageName { get; }
-        public string ClassName { get; }
     }
 
     public class Intent
@@ -91,7 +86,6 @@ namespace Android.Content
 
         public Intent(string action, Android.Net.Uri uri)
         {
-            Action = action;
             Data = uri;
         }
 
@@ -101,22 +95,17 @@ namespace Android.Content
             ActivityType = type;
         }
 
-        public string Action { get; }
         public Android.Net.Uri Data { get; }
         public Type ActivityType { get; }
-        public ActivityFlags Flags { get; private set; }
-        public ComponentName Component { get; private set; }
         public Bundle Extras { get; } = new Bundle();
 
         public Intent AddFlags(ActivityFlags flags)
         {
-            Flags |= flags;
             return this;
         }
 
         public Intent SetComponent(ComponentName component)
         {
-            Component = component;
             return this;
         }
 
@@ -136,11 +125,7 @@ namespace Android.Content
     {
         public DialogClickEventArgs(int which)
         {
-            Which = which;
         }
-
-        /// <summary>The button: -1 positive, -2 negative, -3 neutral.</summary>
-        public int Which { get; }
     }
 }
 

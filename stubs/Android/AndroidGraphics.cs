@@ -32,51 +32,25 @@ namespace Android.Graphics
         }
     }
 
-    /// <summary>A 3x3 affine matrix; the Post* methods multiply the given transform after the current one.</summary>
+    /// <summary>A 3x3 affine matrix; here it keeps nothing, as nothing is drawn through it.</summary>
     public class Matrix
     {
-        /// <summary>The nine values, row by row (scaleX, skewX, transX, skewY, scaleY, transY, 0, 0, 1).</summary>
-        public float[] Values { get; } = { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-
         public void Reset()
         {
-            float[] identity = { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
-            identity.CopyTo(Values, 0);
         }
 
         public bool PostScale(float sx, float sy)
         {
-            return PostConcat(new float[] { sx, 0, 0, 0, sy, 0, 0, 0, 1 });
+            return true;
         }
 
         public bool PostRotate(float degrees)
         {
-            return PostRotate(degrees, 0, 0);
+            return true;
         }
 
-        /// <summary>Rotates by degrees (clockwise on screen) around (px, py).</summary>
         public bool PostRotate(float degrees, float px, float py)
         {
-            var radians = degrees * System.Math.PI / 180;
-            float cos = (float)System.Math.Cos(radians), sin = (float)System.Math.Sin(radians);
-            return PostConcat(new[] { cos, -sin, px - cos * px + sin * py, sin, cos, py - sin * px - cos * py, 0, 0, 1 });
-        }
-
-        private bool PostConcat(float[] m)
-        {
-            var result = new float[9];
-            for (int row = 0; row < 3; row++)
-            {
-                for (int column = 0; column < 3; column++)
-                {
-                    for (int k = 0; k < 3; k++)
-                    {
-                        result[row * 3 + column] += m[row * 3 + k] * Values[k * 3 + column];
-                    }
-                }
-            }
-
-            result.CopyTo(Values, 0);
             return true;
         }
     }

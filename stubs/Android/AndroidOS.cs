@@ -1,6 +1,5 @@
 // Stand-in for the Android OS (Android.OS, Android.Net, Android.Util): only the members that the Digger code calls.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Android.OS
 {
@@ -34,11 +33,6 @@ namespace Android.OS
         public ICollection<string> KeySet()
         {
             return values.Keys;
-        }
-
-        public override string ToString()
-        {
-            return "Bundle[{" + string.Join(", ", values.Select(v => v.Key + "=" + v.Value)) + "}]";
         }
     }
 }

@@ -17,10 +17,7 @@ namespace Android.Views
     {
         public View(Context context)
         {
-            Context = context;
         }
-
-        public Context Context { get; }
 
         public event EventHandler Click;
 
@@ -78,11 +75,8 @@ namespace Android.Widget
 
         public Orientation Orientation { get; set; }
 
-        public GravityFlags Gravity { get; private set; }
-
         public void SetGravity(GravityFlags gravity)
         {
-            Gravity = gravity;
         }
     }
 
@@ -111,37 +105,11 @@ namespace Android.Widget
 
     public class CompoundButton : Button
     {
-        private bool isChecked;
-
         public CompoundButton(Context context) : base(context)
         {
         }
 
-        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
-
-        /// <summary>The state; a change raises CheckedChange.</summary>
-        public bool Checked
-        {
-            get => isChecked;
-            set
-            {
-                if (isChecked != value)
-                {
-                    isChecked = value;
-                    CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
-                }
-            }
-        }
-
-        public class CheckedChangeEventArgs : EventArgs
-        {
-            public CheckedChangeEventArgs(bool isChecked)
-            {
-                IsChecked = isChecked;
-            }
-
-            public bool IsChecked { get; }
-        }
+        public bool Checked { get; set; }
     }
 
     public class CheckBox : CompoundButton

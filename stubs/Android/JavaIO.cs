@@ -11,10 +11,5 @@ namespace Java.IO
 
         /// <summary>The path this file was made with.</summary>
         public string Path { get; }
-
-        public override string ToString()
-        {
-            return Path;
-        }
     }
 }

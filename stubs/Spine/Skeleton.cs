@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime (spine-csharp): a skeleton instance. Only the members that the Digger code calls:
-// its position, scale, root bone rotation and skin; the world transform is the skeleton's box.
+// its position, scale and root bone rotation, and a check of the skin's name; the world transform is the skeleton's box.
 using System;
 
 namespace Spine
@@ -17,8 +17,6 @@ namespace Spine
         public SkeletonData Data { get; }
 
         public Bone RootBone { get; } = new Bone();
-
-        public Skin Skin { get; private set; }
 
         public float X { get; set; }
 
@@ -44,7 +42,10 @@ namespace Spine
         /// </summary>
         public void SetSkin(string skinName)
         {
-            Skin = Data.Skins.Find(s => s.Name == skinName) ?? throw new ArgumentException("Skin not found: " + skinName, nameof(skinName));
+            if (!Data.Skins.Exists(s => s.Name == skinName))
+            {
+                throw new ArgumentException("Skin not found: " + skinName, nameof(skinName));
+            }
         }
 
         /// <summary>

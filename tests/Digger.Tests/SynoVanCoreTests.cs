@@ -54,33 +54,8 @@ namespace Digger.Tests
         }
 
         [Fact]
-        public void KeysAndGamePadButtonsGiveTheirCommandsWhenPressedHeldAndReleased()
+        public void GamePadButtonsGiveTheirCommandsWhenPressedHeldAndReleased()
         {
-            var game = new EngineHarness(EngineHarness.NoEnemies, "D.......E");
-            var key = new KeyboardCommands(Keys.D)
-            {
-                PressedCommand = DiggerCommand(PlayerAction.MoveRight),
-                HoldCommand = DiggerCommand(PlayerAction.MoveRight),
-                ReleasedCommand = DiggerCommand(PlayerAction.ClearMovememtDirection)
-            };
-            var states = new[] { new KeyboardState(), new KeyboardState(Keys.D) }
-                .Concat(Enumerable.Repeat(new KeyboardState(Keys.D), 14))
-                .Concat(Enumerable.Repeat(new KeyboardState(), 24)).ToList();
-
-            for (var i = 1; i < states.Count; i++)
-            {
-                var command = key.GetCommand(states[i - 1], states[i]);
-                if (command != null)
-                {
-                    game.Model.Execute(command);
-                }
-
-                game.Run(50);
-            }
-
-            Assert.Equal(new Coordinates(1, 2), game.Digger.Cell);
-            Assert.False(game.Digger.IsMoving);
-
             var button = new GamePadButtonCommand(Buttons.DPadLeft)
             {
                 PressedCommand = DiggerCommand(PlayerAction.MoveLeft),

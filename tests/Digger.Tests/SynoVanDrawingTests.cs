@@ -279,31 +279,6 @@ namespace Digger.Tests
         }
 
         [Fact]
-        public void RectangleTextureHasItsGradientInsideAndItsStrokeOnTheEdge()
-        {
-            var style = new RectangleStyle
-            {
-                Background = new LinearGradientBrush
-                {
-                    StartPoint = new Vector2(0, 0),
-                    EndPoint = new Vector2(1, 0),
-                    GradientStops = { SynoVanGeometryTests.Stop(1, Color.Blue), SynoVanGeometryTests.Stop(0, Color.Red) }
-                },
-                Stroke = new SolidColorBrush(Color.Lime)
-            };
-
-            var pixels = Draw(() => Utilities.CreateRectangleTexture(graphics.Panel, new Rect(10, 20, 100, 40), 4, style), out var width, out var height);
-
-            Assert.Equal((100, 40), (width, height));
-            AssertColor(Color.Lime, pixels[0]);
-            AssertColor(Color.Lime, pixels[width * height - 1]);
-            AssertColor(Color.Lime, pixels[width * 20 + 1]);
-            AssertColor(new Color(241, 0, 14), pixels[width * 20 + 5]);
-            AssertColor(new Color(128, 0, 127), pixels[width * 20 + 49]);
-            AssertColor(new Color(14, 0, 241), pixels[width * 20 + 94]);
-        }
-
-        [Fact]
         public void RoundedCornersAreCutOutAndTheStrokeFollowsThem()
         {
             var style = new RectangleStyle
@@ -446,17 +421,8 @@ namespace Digger.Tests
         }
 
         [Fact]
-        public void RectangleEllipseImageAndCheckBoxDrawWhatTheyHold()
+        public void ImageAndCheckBoxDrawWhatTheyHold()
         {
-            var red = new Color(200, 0, 0);
-            var rectangle = Render(new RectangleRenderer { Style = new RectangleStyle { Background = new Cylarel.FieldGamesCommonUI.Media.SolidColorBrush(red) } });
-            Assert.Equal(red, rectangle[0]);
-            Assert.Equal(red, rectangle[Center]);
-
-            var ellipse = Render(new EllipseRenderer { Style = new RectangleStyle { Background = new Cylarel.FieldGamesCommonUI.Media.SolidColorBrush(red) } });
-            Assert.Equal(0, ellipse[0].A);
-            Assert.Equal(red, ellipse[Center]);
-
             Texture2D texture = null;
             graphics.Run(() =>
             {

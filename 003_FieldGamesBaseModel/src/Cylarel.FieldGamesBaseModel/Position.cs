@@ -41,16 +41,6 @@ namespace Cylarel.FieldGamesBaseModel
             return new Position(position.X - shift.X, position.Y - shift.Y);
         }
 
-        public static bool operator ==(Position left, Position right)
-        {
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(Position left, Position right)
-        {
-            return !left.Equals(right);
-        }
-
         public bool Equals(Position other)
         {
             return X == other.X && Y == other.Y;
@@ -64,11 +54,6 @@ namespace Cylarel.FieldGamesBaseModel
         public override int GetHashCode()
         {
             return HashCode.Combine(X, Y);
-        }
-
-        public override string ToString()
-        {
-            return $"{X},{Y}";
         }
 
         #endregion Methods

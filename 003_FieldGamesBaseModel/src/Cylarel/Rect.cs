@@ -48,8 +48,6 @@ namespace Cylarel
 
         public Vector2 BottomLeft => new Vector2(Left, Bottom);
 
-        public Vector2 BottomRight => new Vector2(Right, Bottom);
-
         public Vector2 Center => new Vector2(X + Width / 2, Y + Height / 2);
 
         public float Height { get; set; }
@@ -152,11 +150,6 @@ namespace Cylarel
         {
             X += offset.X;
             Y += offset.Y;
-        }
-
-        public override string ToString()
-        {
-            return $"{X},{Y},{Width},{Height}";
         }
 
         /// <summary>

@@ -42,16 +42,6 @@ namespace Cylarel
 
         #region Methods
 
-        public static bool operator ==(Size left, Size right)
-        {
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(Size left, Size right)
-        {
-            return !left.Equals(right);
-        }
-
         public bool Equals(Size other)
         {
             return Width == other.Width && Height == other.Height;

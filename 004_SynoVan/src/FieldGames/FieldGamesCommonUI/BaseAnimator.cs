@@ -5,10 +5,7 @@ using Cylarel.FieldGamesCommonUI.Media;
 
 namespace Cylarel.FieldGamesCommonUI
 {
-    /// <summary>
-    /// Draws a game object. The sounds the object asks for are queued and played through the game panel
-    /// when the animator renders.
-    /// </summary>
+    // The sounds the object asks for are queued and played through the game panel when the animator renders.
     public abstract class BaseAnimator : ClickableControlRenderer, IObjectAnimator
     {
         #region Fields
@@ -23,14 +20,8 @@ namespace Cylarel.FieldGamesCommonUI
 
         public BaseAnimatedObject AnimatedObject { get; set; }
 
-        /// <summary>
-        /// Gets or sets what works out where the object is drawn.
-        /// </summary>
         public AnimatorMeasure AnimationMeasure { get; set; }
 
-        /// <summary>
-        /// Gets the rectangle, in pixels, the object is drawn in; kept until it is reset.
-        /// </summary>
         public Rect DestinationRect
         {
             get
@@ -93,9 +84,6 @@ namespace Cylarel.FieldGamesCommonUI
 
         public abstract void UpdatePosition();
 
-        /// <summary>
-        /// Plays, through the game panel, the sounds queued since the last call.
-        /// </summary>
         protected void PlaySound(BaseGamePanel gamePanel)
         {
             while (backgroundSounds.Count > 0)

@@ -14,7 +14,6 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
 
         public ResultListItemRenderer(Result result)
         {
-            Result = result;
             NameTextBlock = new TextBlock { Text = result.Name, HorizontalAlignment = Controls.HorizontalAlignment.Left, VerticalAlignment = Controls.VerticalAlignment.Center };
             ScoreTextBlock = new TextBlock { Text = result.Score.ToString(CultureInfo.InvariantCulture), HorizontalAlignment = Controls.HorizontalAlignment.Right, VerticalAlignment = Controls.VerticalAlignment.Center };
             Children.Add(NameTextBlock);
@@ -22,8 +21,6 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
         }
 
         public TextBlock NameTextBlock { get; }
-
-        public Result Result { get; }
 
         public TextBlock ScoreTextBlock { get; }
 

@@ -5,8 +5,6 @@ namespace Cylarel.FieldGamesCommonUI.IO
     /// </summary>
     public interface IApplicationData
     {
-        IStorageFolder LocalFolder { get; }
-
         IStorageFolder RoamingFolder { get; }
     }
 }

@@ -5,14 +5,5 @@ namespace Cylarel.FieldGamesCommonUI.IO
     /// </summary>
     public interface IStorageObject
     {
-        /// <summary>
-        /// Gets the name of the object.
-        /// </summary>
-        string Name { get; }
-
-        /// <summary>
-        /// Gets the path of the object inside the storage.
-        /// </summary>
-        string Path { get; }
     }
 }
