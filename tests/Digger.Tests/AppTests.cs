@@ -69,6 +69,34 @@ namespace Digger.Tests
         }
 
         [Fact]
+        public void InLevelOneABulletFiredUpTheColumnTenTunnelIsGoneAtTheTopRow()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Click(app.Popup<GameInfoPopup>());
+                app.HoldKey("d", 70);
+                app.Frames(60);
+                Assert.Equal(new Coordinates(10, 10), app.Digger.Cell);
+
+                // Up the tunnel, once the fireball has reloaded (5 s from the start).
+                app.HoldKey("w", 2);
+                app.Frames(170);
+                app.HoldKey("space", 2);
+                var bullet = app.Model.AllObjects.OfType<Bullet>().Single();
+                for (var i = 0; i < 300 && bullet.Cell.Row > 1; i++)
+                {
+                    app.Frames(1);
+                }
+
+                // The earth of the field's edge breaks it there, before the first enemy comes near.
+                Assert.Equal(new Coordinates(1, 10), bullet.Cell);
+                app.Frames(10);
+                Assert.DoesNotContain(bullet, app.Model.AllObjects);
+                Assert.Equal(0, app.Model.PretenderBar.Value);
+            }
+        }
+
+        [Fact]
         public void CommandPanelButtonsAndTheOnScreenControllerActByMouse()
         {
             using (var app = new AppHarness())
