@@ -47,17 +47,12 @@ namespace Cylarel.Digger
 				{
 					if (AnimatorParameters.DrawBoundingBox)
 					{
-						Texture2D boundingBoxTexture = Utilities.CreateRectangleTexture(gamePanel, destinationRect, 2.0,
+						// The last frame's box is drawn by now: the batch may draw this one only at its end.
+						BoundingBoxTexture?.Dispose();
+						BoundingBoxTexture = Utilities.CreateRectangleTexture(gamePanel, destinationRect, 2.0,
 							new RectangleStyle() { Background = new SolidColorBrush(Color.Transparent), Stroke = new SolidColorBrush(Color.Red) });
 
-						try
-						{
-							spriteBatch.Draw(boundingBoxTexture, destinationRect.Location, Color.White);
-						}
-						finally
-						{
-							boundingBoxTexture?.Dispose();
-						}
+						spriteBatch.Draw(BoundingBoxTexture, destinationRect.Location, Color.White);
 					}
 
 					destinationRect.Offset(Transform.Offset);
@@ -100,6 +95,7 @@ namespace Cylarel.Digger
 							spriteBatch.Draw(Image, destinationRect.ToRectangle(), sourceRect.ToRectangle(),
 								TintColor, Transform.Rotation, Transform.Origin, SpriteEffects.None, 0);
 							spriteBatch.End();
+							alphaTestEffect.Dispose();
 
 							spriteBatch.Begin(sortMode: SpriteSortMode.Deferred);
 						}

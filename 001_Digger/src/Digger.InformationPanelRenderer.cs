@@ -85,7 +85,10 @@ namespace Cylarel.Digger
 		{
 			base.Dispose();
 			
-			gameModel.PropertyChanged -= GameModel_PropertyChanged;
+			if (gameModel != null)
+			{
+				gameModel.PropertyChanged -= GameModel_PropertyChanged;
+			}
 		}
 
 		public override Size GetSizeInCells()

@@ -163,7 +163,7 @@ namespace Cylarel.Digger.Engine {
                     connection.CalculateRoute(Route, Cell, digger.Cell, specialMoves);
                     if (Route.Count == 0) {
                         foreach (var specialMove in specialMoves) {
-                            ((CellModel)connection.CellArray[MovingDirection + specialMove]).State = CellState.Earth;
+                            ((CellModel)connection.CellArray[Cell + specialMove]).State = CellState.Earth;
                             connection.CalculateRoute(Route, Cell, digger.Cell, null);
                         }
                     }
@@ -197,7 +197,6 @@ namespace Cylarel.Digger.Engine {
         }
 
         protected override void OnMovingCompleted() {
-            base.OnMovingCompleted();
             base.OnMovingCompleted();
             StepsOnRouteCount++;
         }

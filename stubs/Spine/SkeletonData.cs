@@ -2,6 +2,7 @@
 // code calls: the skeleton JSON is read for the size, the skin names and the animation names.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 
@@ -67,12 +68,11 @@ namespace Spine
         public float Scale { get; set; } = 1;
 
         /// <summary>
-        /// Reads the skeleton JSON at <paramref name="path"/> (a path in the app's assets).
+        /// Reads the skeleton JSON that <paramref name="reader"/> gives.
         /// </summary>
-        public SkeletonData ReadSkeletonData(string path)
+        public SkeletonData ReadSkeletonData(TextReader reader)
         {
-            using (var stream = Assets.Open(path))
-            using (var json = JsonDocument.Parse(stream))
+            using (var json = JsonDocument.Parse(reader.ReadToEnd()))
             {
                 var root = json.RootElement;
                 var skeleton = root.GetProperty("skeleton");
@@ -125,9 +125,9 @@ namespace Spine
 
         public float Scale { get; set; } = 1;
 
-        public SkeletonData ReadSkeletonData(string path)
+        public SkeletonData ReadSkeletonData(Stream input)
         {
-            throw new NotSupportedException("The Spine stand-in reads skeleton JSON only: " + path);
+            throw new NotSupportedException("The Spine stand-in reads skeleton JSON only.");
         }
     }
 }

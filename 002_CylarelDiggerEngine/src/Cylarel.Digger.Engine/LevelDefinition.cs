@@ -40,7 +40,7 @@ namespace Cylarel.Digger.Engine
             }
 
             EnemyAppearanceDelay = TimeSpan.Parse(levelProperties.Attribute("EnemyAppearanceDelay")?.Value ?? TimeSpan.Zero.ToString("c", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-            FireballReloadTime = TimeSpan.Parse(levelProperties.Attribute("FireballReloadTime")?.Value ?? TimeSpan.Zero.ToString("c", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+            FireballReloadTime = TimeSpan.Parse(levelProperties.Attribute("FireballReloadTime")?.Value ?? FireballReloadTime.ToString("c", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             HobbinToNobbinTransformTime = TimeSpan.Parse(levelProperties.Attribute("HobbinToNobbinTransformTime")?.Value ?? TimeSpan.Zero.ToString("c", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             NobbinToHobbinTransformTime = TimeSpan.Parse(levelProperties.Attribute("NobbinToHobbinTransformTime")?.Value ?? TimeSpan.Zero.ToString("c", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             TotalMonstersCount = int.Parse(levelProperties.Attribute("TotalMonstersCount")?.Value ?? "1", CultureInfo.InvariantCulture);

@@ -22,6 +22,7 @@ namespace Cylarel.FieldGamesBaseModel.Animation
         {
             CurrentState = ClockState.Active;
             IsCompletedInternal = false;
+            startTime = null;
         }
 
         public virtual void Progress(TimeSpan elapsedTime, FrameCounter frameCounter)
@@ -61,8 +62,8 @@ namespace Cylarel.FieldGamesBaseModel.Animation
 
                         if (AutoReverse)
                         {
-                            if (currentTime.TotalMilliseconds < Duration.Value.TotalMilliseconds
-                                && total >= Duration.Value.TotalMilliseconds)
+                            if (currentTime.TotalMilliseconds < (Duration ?? TimeSpan.MaxValue).TotalMilliseconds
+                                && total >= (Duration ?? TimeSpan.MaxValue).TotalMilliseconds)
                             {
                                 timelineReachBorderStateAtNextTick = true;
                             }

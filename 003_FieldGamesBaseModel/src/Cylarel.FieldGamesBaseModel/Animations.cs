@@ -24,8 +24,9 @@ namespace Cylarel.FieldGamesBaseModel {
 
         public void DetectCollisions() {
             foreach (var otherObject in GameModel.AllObjects) {
-                if (otherObject != this && otherObject is FreeAnimatedObject) {
-                    this.IntersectWith(otherObject,0.1);
+                if (otherObject != this && otherObject is FreeAnimatedObject && this.IntersectWith(otherObject,0.1)) {
+                    this.UpdateScoreAndDestroyObject(otherObject);
+                    this.Break(otherObject);
                 }
             }
         }

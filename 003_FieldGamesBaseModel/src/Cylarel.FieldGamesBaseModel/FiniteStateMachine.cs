@@ -24,7 +24,7 @@ namespace Cylarel.FieldGamesBaseModel
         #region Methods
 
         /// <summary>
-        /// Starts a batch of changes: no change is told until the batch ends.
+        /// Starts a batch of changes: no change is told while it lasts; whoever ends it tells the result.
         /// </summary>
         protected void BeginBatch()
         {

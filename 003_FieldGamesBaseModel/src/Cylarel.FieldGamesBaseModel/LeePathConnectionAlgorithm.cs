@@ -115,7 +115,7 @@ namespace Cylarel.FieldGamesBaseModel {
                         targetPointLocation.Row == 0) {
                         if (targetPointLocation.Column < 0) {
                             vectorsToTry.Add(Coordinates.Left);
-                            if (targetPointLocation.Column >= 0) {
+                            if (targetPointLocation.Row >= 0) {
                                 vectorsToTry.Add(Coordinates.Up);
                                 vectorsToTry.Add(Coordinates.Down);
                             } else {
@@ -126,7 +126,7 @@ namespace Cylarel.FieldGamesBaseModel {
                         }
                         else {
                             vectorsToTry.Add(Coordinates.Right);
-                            if (targetPointLocation.Column >= 0) {
+                            if (targetPointLocation.Row >= 0) {
                                 vectorsToTry.Add(Coordinates.Up);
                                 vectorsToTry.Add(Coordinates.Down);
                             }
@@ -138,7 +138,7 @@ namespace Cylarel.FieldGamesBaseModel {
                         }
                     } else if (targetPointLocation.Row < 0){
                         vectorsToTry.Add(Coordinates.Down);
-                        if (targetPointLocation.Row >= 0) {
+                        if (targetPointLocation.Column >= 0) {
                             vectorsToTry.Add(Coordinates.Right);
                             vectorsToTry.Add(Coordinates.Left);
                         }
@@ -150,7 +150,7 @@ namespace Cylarel.FieldGamesBaseModel {
                     }
                     else {
                         vectorsToTry.Add(Coordinates.Up);
-                        if (targetPointLocation.Row >= 0) {
+                        if (targetPointLocation.Column >= 0) {
                             vectorsToTry.Add(Coordinates.Right);
                             vectorsToTry.Add(Coordinates.Left);
                         }

@@ -140,6 +140,10 @@ namespace Cylarel.FieldGamesBaseModel
 
           RequestUserName(this, args);
         }
+        else
+        {
+          ContinueWithGameOver(this, new RequestUserNameEventArgs { Entered = false });
+        }
       }
       else
       {

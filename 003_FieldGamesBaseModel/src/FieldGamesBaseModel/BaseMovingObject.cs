@@ -333,9 +333,12 @@ namespace Cylarel.FieldGamesBaseModel
       deferredProcessMovementCompletion = movementCompleted;
       IsMoving = movementCompleted;
 
-      if (movingDirections.Count > 0)
+      lock (movingDirectionLock)
       {
-        movingDirections.Dequeue();
+        if (movingDirections.Count > 0)
+        {
+          movingDirections.Dequeue();
+        }
       }
 
       Position = Position.Empty;

@@ -52,7 +52,7 @@ namespace Cylarel.FieldGamesBaseModel
     /// </summary>
     public void Dispose()
     {
-      foreach (var cell in Cells)
+      foreach (var cell in Cells ?? Enumerable.Empty<BaseCellModel>())
       {
         cell.Dispose();
       }
@@ -63,8 +63,8 @@ namespace Cylarel.FieldGamesBaseModel
     /// </summary>
     public void Drop()
     {
+      Dispose();
       cells = null;
-      ValidateGameField();
     }
 
     /// <summary>

@@ -53,10 +53,10 @@ namespace Cylarel.FieldGamesBaseModel
             get { return position; }
             set
             {
-                var newPosition = new Position(Math.Max(0, Math.Min(1, value.X)), Math.Max(0, Math.Min(1, value.Y)));
+                var newPosition = CoercePosition(new Position(Math.Max(0, Math.Min(1, value.X)), Math.Max(0, Math.Min(1, value.Y))));
 
                 var oldValue = position;
-                position = CoercePosition(value);
+                position = newPosition;
 
                 OnPositionChanged(oldValue, newPosition);
                 PositionChanged?.Invoke(this, new ValueChangedEventArgs<Position>(oldValue, newPosition));
@@ -76,7 +76,7 @@ namespace Cylarel.FieldGamesBaseModel
 
                 var oldValue = size;
 
-                size = value;
+                size = newSize;
 
                 OnSizeChanged(oldValue, newSize);
                 SizeChanged?.Invoke(this, new ValueChangedEventArgs<Size>(oldValue, newSize));

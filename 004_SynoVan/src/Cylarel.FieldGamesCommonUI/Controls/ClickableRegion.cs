@@ -115,6 +115,13 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                     vertexList.AddLast(new VertexListInfo(index, polygon[index]));
                 }
 
+                // Twice the signed area: its sign is the polygon's orientation, which each ear cut off must share.
+                var area = 0f;
+                for (var index = 0; index < count; index++)
+                {
+                    area += polygon[index].Skew(polygon[(index + 1) % count]);
+                }
+
                 var v0 = vertexList.First;
                 var v1 = v0.NextOrFirst();
                 var v2 = v1.NextOrFirst();
@@ -130,7 +137,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                             break;
                         }
                     }
-                    if (!inTriangle && ((v1.Value.Vertex - v0.Value.Vertex).Skew(v2.Value.Vertex - v0.Value.Vertex) > 0))
+                    if (!inTriangle && ((v1.Value.Vertex - v0.Value.Vertex).Skew(v2.Value.Vertex - v0.Value.Vertex) * area > 0))
                     {
                         InlineIndexBuffer.Add((short)v0.Value.Index);
                         InlineIndexBuffer.Add((short)v1.Value.Index);

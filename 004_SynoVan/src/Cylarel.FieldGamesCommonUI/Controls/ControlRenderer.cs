@@ -13,6 +13,8 @@ namespace Cylarel.FieldGamesCommonUI.Controls
 {
     public abstract class ControlRenderer : UIElementRenderer
     {
+        private Texture2D frameTexture;
+
         protected ControlRenderer()
         {
             Children.CollectionChanged += Children_CollectionChanged;
@@ -93,6 +95,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
             }
             ClickableRegions.Clear();
 
+            frameTexture?.Dispose();
             Parent = null;
         }
 
@@ -197,8 +200,9 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                 {
                     var outerRect = new Rect(Location, Size);
                     
-                    var texture = Utilities.CreateRectangleTexture(gamePanel, new Rect(Vector2.Zero, outerRect.Size), 0, new RectangleStyle { Background = RenderFrameBackground });
-                    spriteBatch.Draw(texture, outerRect.ToRectangle(), new Microsoft.Xna.Framework.Rectangle(0, 0, texture.Width, texture.Height), Microsoft.Xna.Framework.Color.White);
+                    frameTexture?.Dispose();
+                    frameTexture = Utilities.CreateRectangleTexture(gamePanel, new Rect(Vector2.Zero, outerRect.Size), 0, new RectangleStyle { Background = RenderFrameBackground });
+                    spriteBatch.Draw(frameTexture, outerRect.ToRectangle(), new Microsoft.Xna.Framework.Rectangle(0, 0, frameTexture.Width, frameTexture.Height), Microsoft.Xna.Framework.Color.White);
                 }
             }
         }
@@ -255,7 +259,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                             }
                         case FieldGamesCommonUI.Controls.HorizontalAlignment.Center:
                             {
-                                left = (Parent.Size.Width - (margin.Left - margin.Right) - Size.Width) / 2;
+                                left = margin.Left + (Parent.Size.Width - (margin.Left + margin.Right) - Size.Width) / 2;
                                 break;
                             }
                         case FieldGamesCommonUI.Controls.HorizontalAlignment.Right:
@@ -267,7 +271,6 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                             {
                                 Size = new Size(Parent.Size.Width - (margin.Left + margin.Right), Size.Height);
                                 left = margin.Left;
-                                top = margin.Top;
                                 break;
                             }
                     }
@@ -284,7 +287,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                             }
                         case FieldGamesCommonUI.Controls.VerticalAlignment.Center:
                             {
-                                top = (Parent.Size.Height - (margin.Top - margin.Bottom) - Size.Height) / 2;
+                                top = margin.Top + (Parent.Size.Height - (margin.Top + margin.Bottom) - Size.Height) / 2;
                                 break;
                             }
                         case FieldGamesCommonUI.Controls.VerticalAlignment.Bottom:
@@ -295,7 +298,6 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                         case FieldGamesCommonUI.Controls.VerticalAlignment.Stretch:
                             {
                                 Size = new Size(Size.Width, Parent.Size.Height - (margin.Top + margin.Bottom));
-                                left = margin.Left;
                                 top = margin.Top;
                                 break;
                             }

@@ -16,7 +16,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
             if (squareSegmentDistance == 0)
             {
                 //Line is reduced to a unique point
-                return 0;
+                return DistanceTo(p, lineStart);
             }
 
             var t = Vector2.Dot(lineDirection, (p - lineStart)) / squareSegmentDistance;

@@ -50,10 +50,10 @@ namespace Cylarel.FieldGamesCommonUI.Controls
             {
                 result = true;
                 int sign = 0;
-                for (int i = 0; i < polygon.Count - 1; i++)
+                for (int i = 0; i < polygon.Count; i++)
                 {
-                    var p0 = polygon[i + 1] - polygon[i];
-                    var p1 = (i == polygon.Count - 2 ? polygon[0] : polygon[i + 2]) - polygon[i + 1];
+                    var p0 = polygon[(i + 1) % polygon.Count] - polygon[i];
+                    var p1 = polygon[(i + 2) % polygon.Count] - polygon[(i + 1) % polygon.Count];
 
                     int xpSign = Math.Sign(p0.Skew(p1));
                     if(i == 0 || sign == 0)

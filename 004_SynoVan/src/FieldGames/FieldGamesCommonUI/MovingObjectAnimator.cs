@@ -78,6 +78,7 @@ namespace Cylarel.FieldGamesCommonUI
         public int StartSpriteIdx { get; protected set; }
         public virtual Transformation Transform { get { return Transformation.Identity; } }
         protected Texture2D StaticImage { get; set; }
+        protected Texture2D BoundingBoxTexture { get; set; }
 
         #endregion Properties
 
@@ -85,6 +86,7 @@ namespace Cylarel.FieldGamesCommonUI
         public override void Dispose()
         {
             base.Dispose();
+            BoundingBoxTexture?.Dispose();
             MeasuredParent = null;
             AnimatedObject = null;
             SpriteSheet = null;
@@ -131,14 +133,14 @@ namespace Cylarel.FieldGamesCommonUI
                 {
                     if (AnimatorParameters.DrawBoundingBox)
                     {
-                        using (var texture = Utilities.CreateRectangleTexture(gamePanel, destRect, 2, new RectangleStyle()
+                        // The last frame's box is drawn by now: the batch may draw this one only at its end.
+                        BoundingBoxTexture?.Dispose();
+                        BoundingBoxTexture = Utilities.CreateRectangleTexture(gamePanel, destRect, 2, new RectangleStyle()
                         {
                             Background = new Media.SolidColorBrush(Color.Transparent),
                             Stroke = new Media.SolidColorBrush(Color.Red)
-                        }))
-                        {
-                            spriteBatch.Draw(texture, destRect.Location, Color.White);
-                        }
+                        });
+                        spriteBatch.Draw(BoundingBoxTexture, destRect.Location, Color.White);
                     }
 
                     destRect.Offset(Transform.Offset);

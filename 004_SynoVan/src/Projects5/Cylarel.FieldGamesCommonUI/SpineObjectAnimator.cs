@@ -92,7 +92,7 @@ namespace Cylarel.FieldGamesCommonUI
                 return;
             }
 
-            AnimationState.Update(gameTime.ElapsedGameTime.Milliseconds / 1000f);
+            AnimationState.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
             AnimationState.Apply(Skeleton);
 
             var rect = DestinationRect;
@@ -270,12 +270,18 @@ namespace Cylarel.FieldGamesCommonUI
             if (this.binaryData)
             {
                 SkeletonBinary skeletonBinary = new SkeletonBinary(this.Atlas) { Scale = scale };
-                this.SkeletonData = skeletonBinary.ReadSkeletonData(skeletonPath);
+                using (var stream = global::Android.App.Application.Context.Assets.Open(skeletonPath))
+                {
+                    this.SkeletonData = skeletonBinary.ReadSkeletonData(stream);
+                }
             }
             else
             {
                 SkeletonJson skeletonJson = new SkeletonJson(this.Atlas) { Scale = scale };
-                this.SkeletonData = skeletonJson.ReadSkeletonData(skeletonPath);
+                using (var reader = new StreamReader(global::Android.App.Application.Context.Assets.Open(skeletonPath)))
+                {
+                    this.SkeletonData = skeletonJson.ReadSkeletonData(reader);
+                }
             }
         }
     }

@@ -85,12 +85,13 @@ namespace Cylarel.FieldGamesCommonUI.Controls.Decomposition
         }
 
         /// <summary>
-        /// True when both segments exist, are not consecutive edges of the polygon, and share a point.
+        /// True when both segments exist, are not consecutive edges of the polygon (edges of no length between
+        /// them left out), and share a point.
         /// </summary>
         public bool Intersect(SweepLineSegment first, SweepLineSegment second)
         {
             if (first == null || second == null
-                || (first.Edge + 1) % vertexCount == second.Edge || (second.Edge + 1) % vertexCount == first.Edge)
+                || NextEdge(first.Edge) == second.Edge || NextEdge(second.Edge) == first.Edge)
             {
                 return false;
             }
@@ -153,6 +154,20 @@ namespace Cylarel.FieldGamesCommonUI.Controls.Decomposition
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// The edge that follows the given one, passing over edges of no length.
+        /// </summary>
+        private int NextEdge(int edge)
+        {
+            var next = (edge + 1) % vertexCount;
+            while (next != edge && polygon[next] == polygon[(next + 1) % vertexCount])
+            {
+                next = (next + 1) % vertexCount;
+            }
+
+            return next;
+        }
 
         /// <summary>
         /// Whether a segment entering at its left end lies below another segment on the sweep line.

@@ -113,6 +113,6 @@ namespace Cylarel.FieldGamesCommonUI
             cachedTexture = null;
         }
 
-        static Texture2D cachedTexture;
+        Texture2D cachedTexture;
     }
 }

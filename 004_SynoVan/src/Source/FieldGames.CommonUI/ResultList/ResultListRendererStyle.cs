@@ -13,6 +13,7 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
         public override void LoadResources(BaseGamePanel gameField)
         {
             ButtonStyle.LoadResources(gameField);
+            ButtonTextStyle.LoadResources(gameField);
             HeaderStyle.LoadResources(gameField);
             ItemStyle.LoadResources(gameField);
             base.LoadResources(gameField);

@@ -154,6 +154,7 @@ namespace Cylarel.Digger.Engine
 		{
 			base.Dispose();
 			NobbinPathConnection.Dispose();
+			HobbinPathConnection.Dispose();
 		}
 
 		public override void IncreaseScore(int scoreChange)

@@ -30,7 +30,7 @@ namespace Cylarel.FieldGamesCommonUI.IO
         }
         
         private static readonly Lazy<IApplicationData> currentApplicationData = new Lazy<IApplicationData>(
-            () => { return CreateApplicationDataHandler(); },
+            () => { return (CreateApplicationDataHandler ?? throw NotImplementedInReferenceAssembly())(); },
             LazyThreadSafetyMode.PublicationOnly);
     }
 }

@@ -173,7 +173,14 @@ namespace Cylarel.FieldGamesCommonUI.IO
 
                     while (writeQueue.Count > 0)
                     {
-                        WriteToStore(writeQueue.Dequeue());
+                        try
+                        {
+                            WriteToStore(writeQueue.Dequeue());
+                        }
+                        catch (Exception)
+                        {
+
+                        }
                     }
 
                     if (!writingThreadAlive && writingThreadStopping)
