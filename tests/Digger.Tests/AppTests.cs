@@ -5,6 +5,8 @@ using Cylarel.Digger.Popups;
 using Cylarel.FieldGamesBaseModel;
 using Cylarel.FieldGamesCommonUI;
 using Cylarel.FieldGamesCommonUI.Controls;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
 
@@ -93,6 +95,60 @@ namespace Digger.Tests
                 app.Frames(10);
                 Assert.DoesNotContain(bullet, app.Model.AllObjects);
                 Assert.Equal(0, app.Model.PretenderBar.Value);
+            }
+        }
+
+        [Fact]
+        public void DugEarthIsDrawnWithoutLeavingEffectsBehindAndTheBoundingBoxOutlastsTheDeferredBatch()
+        {
+            using (var app = new AppHarness())
+            {
+                app.Run(() =>
+                {
+                    var device = app.Game.GraphicsDevice;
+                    var earths = app.Model.AllObjects.OfType<Earth>().ToList();
+                    var dug = earths[0];
+                    dug.State = EarthState.EmptyLeft;
+                    var filled = (EarthAnimator)earths.Last().Animator;
+                    using (var spriteBatch = new SpriteBatch(device))
+                    using (var target = new RenderTarget2D(device, device.PresentationParameters.BackBufferWidth, device.PresentationParameters.BackBufferHeight))
+                    {
+                        void Draw(EarthAnimator animator, int times)
+                        {
+                            spriteBatch.Begin();
+                            for (var i = 0; i < times; i++)
+                            {
+                                animator.Render(app.Panel, spriteBatch, new GameTime());
+                            }
+
+                            spriteBatch.End();
+                        }
+
+                        Draw((EarthAnimator)dug.Animator, 1);
+                        System.GC.Collect();
+                        System.GC.WaitForPendingFinalizers();
+                        var resources = GraphicsFixture.LiveResources(device);
+                        Draw((EarthAnimator)dug.Animator, 3);
+                        Assert.Equal(resources, GraphicsFixture.LiveResources(device));
+
+                        // Over see-through earth the red box shows: the batch draws it at its end.
+                        var seeThrough = new Texture2D(device, filled.Image.Width, filled.Image.Height);
+                        seeThrough.SetData(new Color[filled.Image.Width * filled.Image.Height]);
+                        filled.SetupSpriteAnimation(new SpriteSheet(seeThrough, filled.SpriteSheet.AnimatorParameters));
+                        filled.UpdateAnimationSettings(null);
+                        filled.AnimatorParameters.DrawBoundingBox = true;
+                        device.SetRenderTarget(target);
+                        device.Clear(Color.Transparent);
+                        Draw(filled, 1);
+                        device.SetRenderTarget(null);
+                        filled.AnimatorParameters.DrawBoundingBox = false;
+
+                        var pixels = new Color[target.Width * target.Height];
+                        target.GetData(pixels);
+                        var box = filled.DestinationRect;
+                        Assert.True(pixels[((int)box.Y + 1) * target.Width + (int)(box.X + box.Width / 2)].R > 128);
+                    }
+                });
             }
         }
 

@@ -218,7 +218,7 @@ namespace Digger.Tests
         }
 
         [Fact]
-        public void AScoreBelowTheTenBestEndsTheGameWithoutAskingForAName()
+        public void AScoreBelowTheTenBestOrNobodyToAskEndsTheGameWithoutAName()
         {
             var game = new EngineHarness(Quiet + Slow, "..............E", "", "", "", "D.........");
             game.Model.LoadResults(TenResults());
@@ -235,6 +235,19 @@ namespace Digger.Tests
             Assert.False(asked);
             Assert.Equal(1, game.GameOvers);
             Assert.Equal(100, game.Model.Results.Min(r => r.Score));
+
+            // A score that would make the best results, with nobody there to ask for a name, ends the game too.
+            var unasked = new EngineHarness(Quiet + Slow, "..............E", "", "", "", "D.........");
+            unasked.Model.IncreaseScore(750);
+            for (var life = 3; life > 0; life--)
+            {
+                unasked.Model.ContinueAfterDiggerDeath();
+                unasked.Model.CreateEnemy(EneyMode.Nobbin, new Cylarel.FieldGamesBaseModel.Coordinates(5, 2), new RecordingAnimator());
+                unasked.Run(200);
+            }
+
+            Assert.Equal(1, unasked.GameOvers);
+            Assert.Empty(unasked.Model.Results);
         }
 
         [Fact]

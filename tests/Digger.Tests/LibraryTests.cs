@@ -39,6 +39,65 @@ namespace Digger.Tests
             ball.RemoveForce(ForceVectorDescription.GravityForce);
             Assert.False(ball.IsForceApplied(ForceVectorDescription.GravityForce));
             Assert.Equal(System.Numerics.Vector2.Zero, ball.Velocity);
+
+            // A place or size beyond the level is kept within it, and told as it is kept.
+            ValueChangedEventArgs<Position> toldPosition = null;
+            ValueChangedEventArgs<Size> toldSize = null;
+            ball.PositionChanged += (sender, args) => toldPosition = args;
+            ball.SizeChanged += (sender, args) => toldSize = args;
+            ball.Position = new Position(1.5, -0.5);
+            ball.Size = new Size(2, 0.1);
+            Assert.Equal(new Position(1, 0), ball.Position);
+            Assert.Equal(ball.Position, toldPosition.NewValue);
+            Assert.Equal(new Size(1, 0.1), ball.Size);
+            Assert.Equal(ball.Size, toldSize.NewValue);
+        }
+
+        [Fact]
+        public void AFreeObjectCollectsTheCollectableObjectItMeetsForItsScore()
+        {
+            var model = new PlatformModel();
+            var ball = new Token("Ball", model, false) { Size = new Size(0.1, 0.1), Position = new Position(0.5, 0) };
+            var coin = new Token("Coin", model, true) { Size = new Size(0.1, 0.1), Position = new Position(0.5, 0.5) };
+            model.AddAnimatedObject(ball);
+            model.AddAnimatedObject(coin);
+            ball.ApplyForce(ForceVectorDescription.GravityForce, new System.Numerics.Vector2(0, 1),
+                new DoubleAnimation { From = 0.01, To = 0.01, Duration = TimeSpan.FromSeconds(10) });
+
+            model.Run(2);
+            Assert.Contains(coin, model.AllObjects);
+            model.Run(30);
+
+            Assert.DoesNotContain(coin, model.AllObjects);
+            Assert.Contains(ball, model.AllObjects);
+            Assert.Equal(10, model.PretenderBar.Value);
+        }
+
+        [Fact]
+        public void ADoubleAnimationBegunAgainRunsAgainFromItsStart()
+        {
+            var value = 0.0;
+            var animation = new DoubleAnimation { From = 0, To = 1, Duration = TimeSpan.FromSeconds(1), SetValueAction = v => value = v };
+            var clock = new FrameCounter();
+
+            void Run(int frames)
+            {
+                for (var i = 0; i < frames; i++)
+                {
+                    clock.Update(0.1);
+                    animation.Progress(TimeSpan.FromSeconds(0.1), clock);
+                }
+            }
+
+            animation.Begin();
+            Run(15);
+            Assert.True(animation.IsCompleted);
+            Assert.Equal(1, value);
+
+            animation.Begin();
+            Run(3);
+            Assert.False(animation.IsCompleted);
+            Assert.Equal(0.2, value, 6);
         }
 
         [Fact]
@@ -108,6 +167,22 @@ namespace Digger.Tests
             protected override void ResetChampionBarToDefaultState()
             {
             }
+        }
+
+        /// <summary>
+        /// A free object worth 10 to the one that collects it, when it is collectable.
+        /// </summary>
+        private class Token : FreeAnimatedObject
+        {
+            public Token(string name, BaseAnimatedGameModel model, bool collectable)
+                : base(name, model, null)
+            {
+                IsCollectable = collectable;
+            }
+
+            public override bool CanBeCollectedBy(BaseAnimatedObject collector) => true;
+
+            protected override int GetScoreIncrement(BaseAnimatedObject neighborObject) => 10;
         }
 
         private class RecordingTouchPad : TouchPadRenderer

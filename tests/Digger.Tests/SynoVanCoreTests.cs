@@ -54,6 +54,37 @@ namespace Digger.Tests
         }
 
         [Fact]
+        public void AlignedControlsKeepTheMarginsOfTheirSidesAndStretchingOneAxisKeepsTheOther()
+        {
+            var panel = new GameFieldPanel { Model = new GameFieldModel(new GameSettings()) };
+            panel.Canvas.Size = new Size(1000, 500);
+            RectangleRenderer Child(Cylarel.FieldGamesCommonUI.Controls.HorizontalAlignment? horizontal, Cylarel.FieldGamesCommonUI.Controls.VerticalAlignment? vertical)
+            {
+                // 200 x 100, with margins of 100 left, 50 top, 300 right and 150 bottom.
+                return new RectangleRenderer
+                {
+                    DesiredSize = new Size(0.2, 0.2),
+                    HorizontalAlignment = horizontal,
+                    VerticalAlignment = vertical,
+                    Style = new RectangleStyle { Margin = new Thickness(0.1, 0.1, 0.3, 0.3) }
+                };
+            }
+
+            var centred = Child(Cylarel.FieldGamesCommonUI.Controls.HorizontalAlignment.Center, Cylarel.FieldGamesCommonUI.Controls.VerticalAlignment.Center);
+            var wide = Child(Cylarel.FieldGamesCommonUI.Controls.HorizontalAlignment.Stretch, null);
+            wide.DesiredLocation = new Vector2(0, 0.4f);
+            var tall = Child(Cylarel.FieldGamesCommonUI.Controls.HorizontalAlignment.Right, Cylarel.FieldGamesCommonUI.Controls.VerticalAlignment.Stretch);
+            var parent = new RectangleRenderer { DesiredSize = new Size(1, 1), Style = new RectangleStyle(), Children = { centred, wide, tall } };
+
+            parent.Measure(panel, panel.Canvas.Size);
+            parent.Arrange(panel, panel.Canvas.Size);
+
+            AssertRect(parent.Location.X + 300, parent.Location.Y + 150, 200, 100, centred);
+            AssertRect(parent.Location.X + 100, parent.Location.Y + 200, 600, 100, wide);
+            AssertRect(parent.Location.X + 500, parent.Location.Y + 50, 200, 300, tall);
+        }
+
+        [Fact]
         public void GamePadButtonsGiveTheirCommandsWhenPressedHeldAndReleased()
         {
             var button = new GamePadButtonCommand(Buttons.DPadLeft)
@@ -112,6 +143,9 @@ namespace Digger.Tests
             game.Model.Settings.NumberOfApplicationRuns = 7;
             game.Model.LoadResults(new ResultCollection { new Result { Name = "Ann", Score = 1200 } }.ToStoreString());
 
+            // A save that cannot be written (a folder holds its name) loses only itself.
+            Directory.CreateDirectory(Path.Combine(dataFolder, "app_", game.Model.GameFileName));
+            game.Model.SaveGame();
             game.Model.SaveSettings();
             game.Model.WriteResultsToStorage();
             game.Model.SaveCurrentGame();

@@ -42,10 +42,17 @@ namespace Digger.Tests
             // The same square given as a closed ring (last point = first) is triangulated as a polygon.
             var ring = CreateRegion(new Rect(0, 0, 10, 10), 0, 0, 1, 0, 1, 1, 0, 1, 0, 0);
             Assert.True(ring.Contains(new Vector2(9, 9)));
+
+            // The L with its points in the other order is cut into the same triangles.
+            ClickableRegion reversedL = null;
+            Assert.True(System.Threading.Tasks.Task.Run(() => reversedL = CreateRegion(new Rect(0, 0, 100, 100), 0, 1, 0.5f, 1, 0.5f, 0.5f, 1, 0.5f, 1, 0, 0, 0))
+                                                     .Wait(TimeSpan.FromSeconds(10)), "the triangulation ends");
+            Assert.True(reversedL.Contains(new Vector2(25, 90)));
+            Assert.False(reversedL.Contains(new Vector2(75, 75)));
         }
 
         [Fact]
-        public void PolygonMathTellsSimplePolygonsFromSelfCrossingOnes()
+        public void PolygonMathTellsSimpleAndConvexPolygonsAndPointsTheirDistance()
         {
             // A comb keeps many edges on the sweep line at once; a closed ring repeats its first point.
             Assert.True(PolygonMath.IsSimplePolygon(Polygon(0, 0, 5, 0, 5, 3, 4, 3, 4, 1, 3, 1, 3, 3, 2, 3, 2, 1, 1, 1, 1, 3, 0, 3)));
@@ -55,6 +62,14 @@ namespace Digger.Tests
             // Two loops touching at one vertex, and a vertical edge crossing a horizontal one.
             Assert.False(PolygonMath.IsSimplePolygon(Polygon(0, 0, 2, 0, 1, 1, 2, 2, 0, 2, 1, 1)));
             Assert.False(PolygonMath.IsSimplePolygon(Polygon(0, 0, 2, 0, 2, 2, 1, 2, 1, -1, 0, -1)));
+            // A point given twice in a row leaves an edge of no length, and the polygon simple.
+            Assert.True(PolygonMath.IsSimplePolygon(Polygon(0, 0, 1, 0, 1, 0, 1, 1, 0, 1)));
+
+            Assert.True(PolygonMath.IsConvexPolygon(Polygon(0, 0, 1, 0, 1, 1, 0, 1)));
+            // A dart whose only inward corner is its first point.
+            Assert.False(PolygonMath.IsConvexPolygon(Polygon(0.5f, 0.5f, 1, 0, 1, 1, 0, 1, 0, 0)));
+
+            Assert.Equal(5, new Vector2(3, 4).DistanceToLineSegment(Vector2.Zero, Vector2.Zero), 5);
         }
 
         [Fact]
@@ -252,6 +267,17 @@ namespace Digger.Tests
         /// </summary>
         public void Run(Action action) => GraphicsThread.Run(action);
 
+        /// <summary>
+        /// How many graphics resources of the device are not disposed (MonoGame's own list of them); the garbage
+        /// collector finalizes those that nothing holds, so a test settles it first.
+        /// </summary>
+        public static int LiveResources(GraphicsDevice device)
+        {
+            var resources = (System.Collections.IList)typeof(GraphicsDevice)
+                .GetField("_resources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(device);
+            return resources.Count;
+        }
+
         private static string FindContentFolder()
         {
             var folder = new DirectoryInfo(AppContext.BaseDirectory);
@@ -443,6 +469,19 @@ namespace Digger.Tests
             });
             Assert.Equal(checkedImage[0], Render(new CheckBoxRenderer { IsChecked = true, Style = style })[Center]);
             Assert.Equal(uncheckedImage[0], Render(new CheckBoxRenderer { IsChecked = false, Style = style })[Center]);
+
+            // A frame drawn over the image: drawn again, it leaves no more textures behind than the first time.
+            var framed = new Image { Texture = texture, Style = new ControlStyle(), RenderFrame = true, RenderFrameBackground = new SolidColorBrush(Color.Red) };
+            Assert.Equal(Color.Red, Render(framed)[Center]);
+            var resources = 0;
+            graphics.Run(() =>
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                resources = GraphicsFixture.LiveResources(graphics.Panel.Graphics.GraphicsDevice);
+            });
+            Assert.Equal(Color.Red, Render(framed)[Center]);
+            graphics.Run(() => Assert.Equal(resources, GraphicsFixture.LiveResources(graphics.Panel.Graphics.GraphicsDevice)));
         }
 
         private const int Width = 64;
