@@ -202,12 +202,7 @@ namespace Digger.Tests
             };
             game.Model.IncreaseScore(750);
 
-            for (var life = 3; life > 0; life--)
-            {
-                game.Model.ContinueAfterDiggerDeath();
-                game.Model.CreateEnemy(EneyMode.Nobbin, new Cylarel.FieldGamesBaseModel.Coordinates(5, 2), new RecordingAnimator());
-                game.Run(200);
-            }
+            LoseAllLives(game);
 
             Assert.Equal(0, game.Model.AvailablePlayerObjects);
             Assert.Equal(1, game.GameOvers);
@@ -225,12 +220,7 @@ namespace Digger.Tests
             var asked = false;
             game.Model.RequestUserName += (sender, args) => asked = true;
 
-            for (var life = 3; life > 0; life--)
-            {
-                game.Model.ContinueAfterDiggerDeath();
-                game.Model.CreateEnemy(EneyMode.Nobbin, new Cylarel.FieldGamesBaseModel.Coordinates(5, 2), new RecordingAnimator());
-                game.Run(200);
-            }
+            LoseAllLives(game);
 
             Assert.False(asked);
             Assert.Equal(1, game.GameOvers);
@@ -239,12 +229,7 @@ namespace Digger.Tests
             // A score that would make the best results, with nobody there to ask for a name, ends the game too.
             var unasked = new EngineHarness(Quiet + Slow, "..............E", "", "", "", "D.........");
             unasked.Model.IncreaseScore(750);
-            for (var life = 3; life > 0; life--)
-            {
-                unasked.Model.ContinueAfterDiggerDeath();
-                unasked.Model.CreateEnemy(EneyMode.Nobbin, new Cylarel.FieldGamesBaseModel.Coordinates(5, 2), new RecordingAnimator());
-                unasked.Run(200);
-            }
+            LoseAllLives(unasked);
 
             Assert.Equal(1, unasked.GameOvers);
             Assert.Empty(unasked.Model.Results);
@@ -310,6 +295,19 @@ namespace Digger.Tests
         /// <summary>
         /// Ten best results, scored 100 to 1000.
         /// </summary>
+        /// <summary>
+        /// Lets a Nobbin beside the digger kill it once for each of its three lives.
+        /// </summary>
+        private static void LoseAllLives(EngineHarness game)
+        {
+            for (var life = 3; life > 0; life--)
+            {
+                game.Model.ContinueAfterDiggerDeath();
+                game.Model.CreateEnemy(EneyMode.Nobbin, new Cylarel.FieldGamesBaseModel.Coordinates(5, 2), new RecordingAnimator());
+                game.Run(200);
+            }
+        }
+
         private static string TenResults()
         {
             var results = new ResultCollection();
