@@ -351,14 +351,14 @@ namespace Cylarel.FieldGamesBaseModel
 
         protected virtual void OnViewportChanged(Rect oldValue, Rect newValue)
         {
-            var images = AllObjects
+            var animators = AllObjects
               .Where(go => go.Animator != null)
               .Select(go => go.Animator)
               .ToList();
 
-            foreach (var imageAnimator in images)
+            foreach (var animator in animators)
             {
-                imageAnimator.ResetDestinationRectangle();
+                animator.ResetDestinationRectangle();
             }
         }
 

@@ -6,14 +6,14 @@ namespace Cylarel.FieldGamesBaseModel {
     public class LeePathConnectionAlgorithm : IDisposable {
         private const int FilledCell = -1;
         private List<BaseRouteCellModel> route;
-        private int currentRoutLength = 0;
-        private int shortestRoutLength = int.MaxValue;
-        private int routsFound = 0;
+        private int currentRouteLength = 0;
+        private int shortestRouteLength = int.MaxValue;
+        private int routesFound = 0;
 
         /// <summary>
         /// Количество загружаемых маршрутов
         /// </summary>
-        public int RoutsToConsider { get; set; } = int.MaxValue;
+        public int RoutesToConsider { get; set; } = int.MaxValue;
 
         public LeePathConnectionAlgorithm(BaseFieldModel gameField) : this(gameField.CellArray) {
             this.IsCoordinatesValid = gameField.IsCoordinatesValid;
@@ -34,11 +34,11 @@ namespace Cylarel.FieldGamesBaseModel {
             }
 
             ((BaseRouteCellModel)CellArray[from]).TraceIndex = 1;
-            shortestRoutLength = int.MaxValue;
+            shortestRouteLength = int.MaxValue;
 
-            currentRoutLength = 0;
+            currentRouteLength = 0;
             route.Clear();
-            routsFound = 0;
+            routesFound = 0;
 
             if (TracePoint(from, to, prohibitedDirections)) {
                 foreach (BaseRouteCellModel curCell in CellArray.Cells) {
@@ -91,8 +91,8 @@ namespace Cylarel.FieldGamesBaseModel {
             var fromRow = from.Row;
             var toColumn = to.Column;
             var toRow = to.Row;
-            currentRoutLength++;
-            if (shortestRoutLength > currentRoutLength) {
+            currentRouteLength++;
+            if (shortestRouteLength > currentRouteLength) {
                 if (fromColumn - 1 == toColumn && fromRow == toRow ||
                     fromColumn == toColumn && fromRow - 1 == toRow ||
                     fromColumn + 1 == toColumn && fromRow == toRow ||
@@ -101,8 +101,8 @@ namespace Cylarel.FieldGamesBaseModel {
                     route.Clear();
                     route.Add(CellArray[to] as BaseRouteCellModel);
                     route.Add(CellArray[from] as BaseRouteCellModel);
-                    shortestRoutLength = currentRoutLength + 1;
-                    routsFound++;
+                    shortestRouteLength = currentRouteLength + 1;
+                    routesFound++;
                 } else {
                     SetNextTraceIndex(from, Coordinates.Down);
                     SetNextTraceIndex(from, Coordinates.Left);
@@ -168,7 +168,7 @@ namespace Cylarel.FieldGamesBaseModel {
                     }
 
                     foreach (var curVector in vectorsToTry) {
-                        if (routsFound < RoutsToConsider) {
+                        if (routesFound < RoutesToConsider) {
                             if (NextTrace(from, curVector, to)) {
                                 result = true;
                             }
@@ -181,7 +181,7 @@ namespace Cylarel.FieldGamesBaseModel {
                 }
             }
 
-            currentRoutLength--;
+            currentRouteLength--;
 
             return result;
         }

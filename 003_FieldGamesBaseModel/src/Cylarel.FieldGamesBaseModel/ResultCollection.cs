@@ -6,12 +6,12 @@ using System.Text.RegularExpressions;
 
 namespace Cylarel.FieldGamesBaseModel {
     public class ResultCollection : ObservableCollection<Result> {
-        public static ResultCollection FromStoreString(string request) {
+        public static ResultCollection FromStoreString(string storeString) {
 
-            request = System.Uri.UnescapeDataString(request);
-            request = DecodeEncodedNonAsciiCharacters(request);
+            storeString = System.Uri.UnescapeDataString(storeString);
+            storeString = DecodeEncodedNonAsciiCharacters(storeString);
             var ser = new DataContractJsonSerializer(typeof(ResultCollection));
-            var ms = new MemoryStream(Encoding.UTF8.GetBytes(request));
+            var ms = new MemoryStream(Encoding.UTF8.GetBytes(storeString));
 
             return ser.ReadObject(ms) as ResultCollection;
         }
@@ -19,9 +19,8 @@ namespace Cylarel.FieldGamesBaseModel {
         public string ToStoreString() {
             using (var ms = new MemoryStream()) {
                 new DataContractJsonSerializer(this.GetType()).WriteObject(ms, this);
-                var ba = ms.ToArray();
-                ms.Dispose();
-                var result = Encoding.UTF8.GetString(ba, 0, ba.Length);
+                var data = ms.ToArray();
+                var result = Encoding.UTF8.GetString(data, 0, data.Length);
                 return System.Uri.EscapeDataString(EncodeNonAsciiCharacters(result));
             }
         }

@@ -2,7 +2,7 @@ using System;
 
 namespace Cylarel.FieldGamesBaseModel {
 	/// <summary>
-	/// Коллекция аргументов для обработки <see cref="Cylarel.FieldGamesBaseModel.ViewModelBase.StateChanged"/> события.
+	/// Коллекция аргументов для обработки <see cref="Cylarel.FieldGamesBaseModel.FiniteStateMachine.StateChanged"/> события.
 	/// </summary>
 	public class StateChangedEventArgs : EventArgs{
         /// <summary>
