@@ -241,7 +241,7 @@ namespace Cylarel.FieldGamesBaseModel
         private bool objectIsBroken;
         private Position position = Position.Empty;
         private Size size = Size.Empty;
-        TimeSpan objectLifetime = TimeSpan.FromMilliseconds(0.0);
+        TimeSpan objectLifetime = TimeSpan.Zero;
 
         #endregion Private Fields
     }

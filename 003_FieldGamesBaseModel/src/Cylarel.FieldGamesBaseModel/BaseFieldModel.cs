@@ -164,13 +164,11 @@ namespace Cylarel.FieldGamesBaseModel
 
                     OnCellSaving(cellArray[coordinates]);
 
-                    var cellElt = cellArray[coordinates].ToElement();
-                    rootElement.Add(cellElt);
+                    rootElement.Add(cellArray[coordinates].ToElement());
                 }
             }
 
-            var pretenderElt = PretenderBar.ToElement();
-            rootElement.Add(pretenderElt);
+            rootElement.Add(PretenderBar.ToElement());
 
             SaveGameFieldState(rootElement);
 
@@ -184,8 +182,7 @@ namespace Cylarel.FieldGamesBaseModel
         protected static XElement StringToXmlDocument(string storeString)
         {
             var stream = new MemoryStream(Encoding.UTF8.GetBytes(storeString));
-            var rootElement = XDocument.Load(stream).Root;
-            return rootElement;
+            return XDocument.Load(stream).Root;
         }
 
         protected static string XmlDocumentToString(XElement rootElement)
@@ -197,7 +194,7 @@ namespace Cylarel.FieldGamesBaseModel
             var settings = new XmlWriterSettings
             {
                 Encoding = Encoding.UTF8,
-                ConformanceLevel = System.Xml.ConformanceLevel.Document,
+                ConformanceLevel = ConformanceLevel.Document,
             };
 
             string resultString;

@@ -184,7 +184,7 @@ namespace Cylarel.FieldGamesBaseModel
 
     protected void UpdateResultBarsState()
     {
-      /// Фиксируем, что соискатель стал чемпионом, а чемпион превратился в прохиндея
+      // Фиксируем, что соискатель стал чемпионом, а чемпион превратился в прохиндея
       if (PretenderBar.Value > ChampionBar.Value)
       {
         PretenderBar.State = ResultBarState.Winner;

@@ -50,7 +50,7 @@ namespace Cylarel.FieldGamesBaseModel
       }
     }
 
-    public TimeSpan MovementDelay { get; set; } = TimeSpan.FromMilliseconds(0);
+    public TimeSpan MovementDelay { get; set; } = TimeSpan.Zero;
 
     public TimeSpan MovementDuration { get; set; }
 
@@ -244,18 +244,14 @@ namespace Cylarel.FieldGamesBaseModel
         // Если время задержки не прошло, то добиваем его время, и закругляемся на этом
         if (MovementDelay.TotalMilliseconds - elapsedTime.TotalMilliseconds <= 0)
         {
-          bool objectNotCaptured = CanMoveToNextCell();
-
-          if (objectNotCaptured)
+          if (CanMoveToNextCell())
           {
-            const double animationOffset = 0;
-            var movementSpeed = (1.0 - animationOffset) /
-              MovementDuration.TotalMilliseconds;
+            var movementSpeed = 1.0 / MovementDuration.TotalMilliseconds;
 
             if (Math.Abs(lastMovementUpdate.TotalMilliseconds) < 0.00001f)
             {
               // Тут идет инициализация начала перемещения. 
-              MovementDelay = TimeSpan.FromMilliseconds(0);
+              MovementDelay = TimeSpan.Zero;
 
               OnMovingStarting();
               MovingStarting?.Invoke(this, EventArgs.Empty);
@@ -343,7 +339,7 @@ namespace Cylarel.FieldGamesBaseModel
 
       Position = Position.Empty;
 
-      lastMovementUpdate = TimeSpan.FromMilliseconds(0);
+      lastMovementUpdate = TimeSpan.Zero;
     }
     #endregion
 
@@ -351,7 +347,7 @@ namespace Cylarel.FieldGamesBaseModel
 
     private readonly Queue<Coordinates> movingDirections = new Queue<Coordinates>();
     private readonly object movingDirectionLock = new object();
-    private TimeSpan lastMovementUpdate = TimeSpan.FromMilliseconds(0);
+    private TimeSpan lastMovementUpdate = TimeSpan.Zero;
     private bool deferredProcessMovementCompletion = false;
 
     protected virtual bool CanMoveToNextCell()

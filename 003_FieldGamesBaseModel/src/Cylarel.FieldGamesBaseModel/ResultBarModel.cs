@@ -58,12 +58,11 @@ namespace Cylarel.FieldGamesBaseModel {
         }
 
         public XElement ToElement() {
-            var elt = new XElement("ResultBar",
+            return new XElement("ResultBar",
                 new XAttribute("State", this.State),
-                new XAttribute("Title", this.Title == null ? "" : this.Title),
-                new XAttribute("UserName", this.UserName == null ? "" : this.UserName),
+                new XAttribute("Title", this.Title ?? ""),
+                new XAttribute("UserName", this.UserName ?? ""),
                 new XAttribute("Value", this.Value));
-            return elt;
         }
     }
 }

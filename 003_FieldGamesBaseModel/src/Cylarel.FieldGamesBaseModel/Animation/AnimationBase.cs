@@ -45,14 +45,14 @@ namespace Cylarel.FieldGamesBaseModel.Animation
                     //update progress to value between 0~1
                     var duration = IterationDuration.TotalMilliseconds;
                     var currentTime = CurrentTime ?? TimeSpan.Zero;
-                    CurrentProgress = Math.Abs(duration) > AnimationBase.DoubleEpsilon
+                    CurrentProgress = Math.Abs(duration) > DoubleEpsilon
                         ? Math.Min(currentTime.TotalMilliseconds / duration, 1)  // get a interpolated value
                         : 0;
 
                     //iteration finished, start the next one
                     if (ViewModelBase.AreEquals(CurrentProgress ?? 0, 1))
                     {
-                        CurrentIteration = CurrentIteration == null ? default(int?) : CurrentIteration + 1;
+                        CurrentIteration = CurrentIteration + 1;
                         CurrentTime = TimeSpan.Zero;
                     }
                     else
@@ -124,7 +124,7 @@ namespace Cylarel.FieldGamesBaseModel.Animation
 
         public bool AnimationStarted { get; private set; }
         public bool AutoReverse { get; set; }
-        public TimeSpan? BeginTime { get; set; } = TimeSpan.FromMilliseconds(0);
+        public TimeSpan? BeginTime { get; set; } = TimeSpan.Zero;
         public ClockState CurrentState { get; private set; } = ClockState.Stopped;
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Cylarel.FieldGamesBaseModel.Animation
             if (sampleBuffer.Count > MaximumSamples)
             {
                 sampleBuffer.Dequeue();
-                AverageFramesPerSecond = sampleBuffer.Average(i => i);
+                AverageFramesPerSecond = sampleBuffer.Average();
             }
             else
             {
