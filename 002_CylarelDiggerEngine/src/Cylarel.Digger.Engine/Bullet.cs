@@ -33,12 +33,12 @@ namespace Cylarel.Digger.Engine
             bool isBlocked = base.IsBlockedBy(movingDirection, blockingObject);
             if (!isBlocked)
             {
-                var dig = blockingObject as Digger;
+                var digger = blockingObject as Digger;
                 var earth = blockingObject as Earth;
                 var emerald = blockingObject as Emerald;
                 var gold = blockingObject as Gold;
                 var enemy = blockingObject as Enemy;
-                if (dig != null)
+                if (digger != null)
                 {
                     isBlocked = false;
                 }

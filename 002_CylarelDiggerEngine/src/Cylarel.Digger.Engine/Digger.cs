@@ -62,10 +62,10 @@ namespace Cylarel.Digger.Engine
 
         public override void Execute(GameObjectCommand command)
         {
-            var controlMode = (PlayerAction?)command.CommandParameters;
-            if (controlMode.HasValue)
+            var action = (PlayerAction?)command.CommandParameters;
+            if (action.HasValue)
             {
-                switch (controlMode.Value)
+                switch (action.Value)
                 {
                     case PlayerAction.ClearMovememtDirection:
                         movementDirectionBeforeShoot = Coordinates.Empty;
@@ -144,7 +144,7 @@ namespace Cylarel.Digger.Engine
 
         public bool Shoot()
         {
-            bool displayed = false;
+            bool fired = false;
             if (!BulletDirection.IsEmpty && CanShoot)
             {
                 GameFieldModel gameModel = ((GameFieldModel)GameModel);
@@ -154,10 +154,10 @@ namespace Cylarel.Digger.Engine
                 fireballReloadingTime = TimeSpan.FromMilliseconds(0);
                 movementDirectionBeforeShoot = MovingDirection;
                 Animator.PlayEffect("DiggerFire", false);
-                displayed = true;
+                fired = true;
             }
 
-            return displayed;
+            return fired;
         }
 
         protected override int GetScoreIncrement(BaseAnimatedObject neighborObject)

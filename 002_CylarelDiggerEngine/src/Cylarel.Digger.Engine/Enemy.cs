@@ -75,14 +75,14 @@ namespace Cylarel.Digger.Engine {
             var isAlive = base.IsAlive(elapsedTime);
             if (!isAlive || IsBroken) return isAlive;
             enemyInSameModeLifetime += elapsedTime;
-            var level = (GameFieldModel)GameModel;
+            var field = (GameFieldModel)GameModel;
             var timeout = TimeSpan.MaxValue;
             switch (Mode) {
                 case EneyMode.Hobbin:
-                    timeout = level.Level.HobbinToNobbinTransformTime;
+                    timeout = field.Level.HobbinToNobbinTransformTime;
                     break;
                 case EneyMode.Nobbin:
-                    timeout = level.Level.NobbinToHobbinTransformTime;
+                    timeout = field.Level.NobbinToHobbinTransformTime;
                     break;
             }
             if (enemyInSameModeLifetime >= timeout) SwitchEnemyMode();
@@ -148,22 +148,22 @@ namespace Cylarel.Digger.Engine {
 
         protected Coordinates CheckMovingDirectionAvailability(Coordinates movingDirection) {
             if (Mode == EneyMode.Nobbin && movingDirection == Coordinates.Up) {
-                var level = (GameFieldModel)GameModel;
+                var field = (GameFieldModel)GameModel;
                 var objects = GameModel.AllAnimatedObjects.OfType<BaseMovingObject>().ToList();
                 var digger = objects.OfType<Digger>().FirstOrDefault();
                 var nextCell = Cell + movingDirection;
                 var gold = objects.OfType<Gold>().FirstOrDefault(g => g.Cell == nextCell);
                 if (digger != null && gold != null && !gold.IsBroken) {
-                    var specialMoves = new List<Coordinates>{
+                    var prohibitedDirections = new List<Coordinates>{
                         ReverseMovingDirection(MovingDirection),
                         Coordinates.Up
                     };
 
-                    var connection = Mode == EneyMode.Hobbin ? level.HobbinPathConnection : level.NobbinPathConnection;
-                    connection.CalculateRoute(Route, Cell, digger.Cell, specialMoves);
+                    var connection = Mode == EneyMode.Hobbin ? field.HobbinPathConnection : field.NobbinPathConnection;
+                    connection.CalculateRoute(Route, Cell, digger.Cell, prohibitedDirections);
                     if (Route.Count == 0) {
-                        foreach (var specialMove in specialMoves) {
-                            ((CellModel)connection.CellArray[Cell + specialMove]).State = CellState.Earth;
+                        foreach (var prohibitedDirection in prohibitedDirections) {
+                            ((CellModel)connection.CellArray[Cell + prohibitedDirection]).State = CellState.Earth;
                             connection.CalculateRoute(Route, Cell, digger.Cell, null);
                         }
                     }

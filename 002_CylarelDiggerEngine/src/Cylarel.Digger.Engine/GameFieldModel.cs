@@ -91,23 +91,22 @@ namespace Cylarel.Digger.Engine
 
 		public void ContinueAfterDiggerDeath()
 		{
-			var list = AllAnimatedObjects.OfType<Digger>().Where(digger => digger.IsBroken).ToList();
-			if (AvailablePlayerObjects <= 0 || !list.Any())
+			var brokenDiggers = AllAnimatedObjects.OfType<Digger>().Where(digger => digger.IsBroken).ToList();
+			if (AvailablePlayerObjects <= 0 || !brokenDiggers.Any())
 			{
 				return;
 			}
-			var list2 = AllAnimatedObjects.OfType<Enemy>().ToList();
-			var count = list2.Count;
-			totalEnemyAppeared -= count;
-			foreach (var enemy in list2)
+			var enemies = AllAnimatedObjects.OfType<Enemy>().ToList();
+			totalEnemyAppeared -= enemies.Count;
+			foreach (var enemy in enemies)
 			{
 				AddObjectToDestroy(enemy);
 			}
 			CleanDestroyedObjects();
 			GC.Collect();
-			foreach (var digger2 in list)
+			foreach (var digger in brokenDiggers)
 			{
-				digger2.Restore();
+				digger.Restore();
 			}
 		}
 
@@ -347,13 +346,13 @@ namespace Cylarel.Digger.Engine
 				}
 			}
 			enemyAppearanceElapsedTime += timing.ElapsedTime;
-			var num = AllAnimatedObjects.OfType<Enemy>().Count(o => !o.IsBroken);
-			var num2 = Math.Max(0, Math.Min(Level.VisibleMonstersCount - num, Level.TotalMonstersCount - totalEnemyAppeared));
+			var aliveEnemyCount = AllAnimatedObjects.OfType<Enemy>().Count(o => !o.IsBroken);
+			var missingEnemyCount = Math.Max(0, Math.Min(Level.VisibleMonstersCount - aliveEnemyCount, Level.TotalMonstersCount - totalEnemyAppeared));
 			if (!(enemyAppearanceElapsedTime > Level.EnemyAppearanceDelay) && (totalEnemyAppeared != 0 || !(enemyAppearanceElapsedTime > GameTimings.FirstTimeEnemyAppearanceDelay)))
 			{
 				return;
 			}
-			if (num2 <= 0)
+			if (missingEnemyCount <= 0)
 			{
 				return;
 			}
@@ -370,11 +369,11 @@ namespace Cylarel.Digger.Engine
 		protected override bool OnLevelCompleted()
 		{
 			var nextLevelIdx = Level.Id + 1;
-			var flag = LevelContentList.FirstOrDefault(l => l.Id == nextLevelIdx) == null;
-			if (flag)
+			var isLastLevel = LevelContentList.FirstOrDefault(l => l.Id == nextLevelIdx) == null;
+			if (isLastLevel)
 			{
-				var array = LevelContentList.Select(lc => lc.Id).ToArray();
-				nextLevelIdx = array[random.Next(array.Length)];
+				var levelIds = LevelContentList.Select(lc => lc.Id).ToArray();
+				nextLevelIdx = levelIds[random.Next(levelIds.Length)];
 			}
 			Level = new LevelDefinition(nextLevelIdx);
 			UpdateNumberOfAvailablePlayerObjects(1);
@@ -398,12 +397,12 @@ namespace Cylarel.Digger.Engine
 
 		protected override void RestoreGameFieldState(System.Xml.Linq.XElement gameFieldElt)
 		{
-			var xelement = gameFieldElt.Element("LevelProperties");
+			var levelProperties = gameFieldElt.Element(LevelDefinition.XmlElementName);
 			if (Level == null)
 			{
 				Level = new LevelDefinition(1);
 			}
-			Level.FromXml(xelement);
+			Level.FromXml(levelProperties);
 			AvailablePlayerObjects = int.Parse(gameFieldElt.Attribute("AvailablePlayerObjects")?.Value ?? "3",
 				CultureInfo.InvariantCulture);
 			if (gameFieldElt.Attribute("AvailablePlayerObjects") == null)
@@ -462,17 +461,17 @@ namespace Cylarel.Digger.Engine
 			foreach (var baseCellModel in nobbinRouteArray.Cells)
 			{
 				var cellModel = (CellModel)baseCellModel;
-				var flag = currentStaticObjects.Any(o => o.Cell == cellModel.Coordinates);
-				if (!flag)
+				var isBlocked = currentStaticObjects.Any(o => o.Cell == cellModel.Coordinates);
+				if (!isBlocked)
 				{
 					if (currentAnimatedObjects == null)
 					{
 						currentAnimatedObjects = AllAnimatedObjects.OfType<BaseMovingObject>().ToList();
 					}
-					flag = currentAnimatedObjects.OfType<Gold>().Any(gold =>
+					isBlocked = currentAnimatedObjects.OfType<Gold>().Any(gold =>
 					(!gold.IsMoving && gold.Cell == cellModel.Coordinates && !gold.IsBroken) || (gold.IsMoving && gold.NextCell == cellModel.Coordinates));
 				}
-				cellModel.State = flag ? CellState.Earth : CellState.Empty;
+				cellModel.State = isBlocked ? CellState.Earth : CellState.Empty;
 			}
 			currentStaticObjects.Clear();
 			currentAnimatedObjects?.Clear();
@@ -484,8 +483,8 @@ namespace Cylarel.Digger.Engine
 			foreach (var baseCellModel in hobbinRouteArray.Cells)
 			{
 				var cellModel = (CellModel)baseCellModel;
-				var flag = currentObjects.Any(o => o.Cell == cellModel.Coordinates && (o is Emerald || o is Bonus));
-				cellModel.State = flag ? CellState.Earth : CellState.Empty;
+				var isBlocked = currentObjects.Any(o => o.Cell == cellModel.Coordinates && (o is Emerald || o is Bonus));
+				cellModel.State = isBlocked ? CellState.Earth : CellState.Empty;
 			}
 			currentObjects.Clear();
 		}

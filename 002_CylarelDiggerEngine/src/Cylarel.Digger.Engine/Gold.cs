@@ -29,8 +29,8 @@ namespace Cylarel.Digger.Engine
 
 		public override bool IsBlockedBy(Coordinates movingDirection, BaseMovingObject blockingObject)
 		{
-			var flag = base.IsBlockedBy(movingDirection, blockingObject);
-			if (!flag)
+			var isBlocked = base.IsBlockedBy(movingDirection, blockingObject);
+			if (!isBlocked)
 			{
 				var digger = blockingObject as Digger;
 				var earth = blockingObject as Earth;
@@ -39,29 +39,29 @@ namespace Cylarel.Digger.Engine
 				var enemy = blockingObject as Enemy;
 				if (digger != null)
 				{
-					flag = false;
+					isBlocked = false;
 				}
 				else if (earth != null)
 				{
-					flag = IsBlockedByEarth(movingDirection, earth);
+					isBlocked = IsBlockedByEarth(movingDirection, earth);
 				}
 				else if (emerald != null)
 				{
-					flag = true;
+					isBlocked = true;
 				}
 				else if (gold != null)
 				{
-					flag = IsBlockedByGold(movingDirection, gold);
+					isBlocked = IsBlockedByGold(movingDirection, gold);
 				}
 				else
 				{
 					if (enemy != null)
 					{
-						flag = false;
+						isBlocked = false;
 					}
 				}
 			}
-			return flag;
+			return isBlocked;
 		}
 
 		public bool IsOnTopOfObject(BaseMovingObject movingObject)
@@ -85,20 +85,20 @@ namespace Cylarel.Digger.Engine
 				return;
 			}
 			var currentObjects = GameModel.AllObjects.OfType<BaseMovingObject>().ToList();
-			var flag = currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) ==
+			var canFall = currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) ==
 						null || currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) is Gold ||
 						currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) is Digger ||
 						currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) is Enemy;
-			if (flag)
+			if (canFall)
 			{
 				ResetMoving();
 				MovingDirection = Coordinates.Up;
-				var earth2 = currentObjects.OfType<Earth>()
+				var earthUnderNextCell = currentObjects.OfType<Earth>()
 					.FirstOrDefault(o => o.Cell == Cell + 2*Coordinates.Up);
 				if (currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) == null ||
 					currentObjects.FirstOrDefault(o => o.Cell == Cell + Coordinates.Up) is Digger)
 				{
-					if (earth2 != null && (MovementDelay.TotalMilliseconds <= 0.0) && PreviousCell.IsEmpty)
+					if (earthUnderNextCell != null && (MovementDelay.TotalMilliseconds <= 0.0) && PreviousCell.IsEmpty)
 					{
 						MovementDelay = TimeSpan.FromMilliseconds(1600.0);
 					}
@@ -132,40 +132,40 @@ namespace Cylarel.Digger.Engine
 
 		private bool IsBlockedByEarth(Coordinates movingDirection, Earth earth)
 		{
-			var flag = movingDirection != Coordinates.Left && movingDirection != Coordinates.Right &&
+			var isBlocked = movingDirection != Coordinates.Left && movingDirection != Coordinates.Right &&
 					   IsOnTopOfObject(earth);
-			if (flag)
+			if (isBlocked)
 			{
 				var digger = GameModel.AllAnimatedObjects.OfType<Digger>().
 					FirstOrDefault(dig => dig.Cell == Cell);
 				if (numberOfCellsInDirection > 1 || (digger != null) || rnd.NextDouble() < 0.5)
 				{
 					earth.Break(this);
-					return flag;
+					return isBlocked;
 				}
 				if (numberOfCellsInDirection != 0)
 				{
 					numberOfCellsInDirection = 0;
 				}
 			}
-			return flag;
+			return isBlocked;
 		}
 
 		private bool IsBlockedByGold(Coordinates movingDirection, Gold gold)
 		{
-			var flag = !gold.IsBroken;
-			if (flag)
+			var isBlocked = !gold.IsBroken;
+			if (isBlocked)
 			{
 				if (movingDirection == Coordinates.Left || movingDirection == Coordinates.Right)
 				{
-					flag = !((GameFieldModel)GameModel).TryPushGold(gold, movingDirection);
+					isBlocked = !((GameFieldModel)GameModel).TryPushGold(gold, movingDirection);
 				}
 				else
 				{
-					flag = false;
+					isBlocked = false;
 				}
 			}
-			return flag;
+			return isBlocked;
 		}
 	}
 }
