@@ -12,7 +12,7 @@ namespace Cylarel.Digger.Engine
         private bool canShoot;
         private int numberOfEmeraldsCollected;
         private Coordinates movementDirectionBeforeShoot = Coordinates.Empty;
-        private TimeSpan fireballReloadingTime = TimeSpan.FromMilliseconds(0);
+        private TimeSpan fireballReloadingTime = TimeSpan.Zero;
 
         #endregion
 
@@ -95,8 +95,7 @@ namespace Cylarel.Digger.Engine
 
             fireballReloadingTime = fireballReloadingTime + elapsedTime;
 
-            GameFieldModel gameModel = ((GameFieldModel)GameModel);
-            CanShoot = fireballReloadingTime >= gameModel.Level.FireballReloadTime;
+            CanShoot = fireballReloadingTime >= ((GameFieldModel)GameModel).Level.FireballReloadTime;
 
             return result;
         }
@@ -147,13 +146,11 @@ namespace Cylarel.Digger.Engine
             bool fired = false;
             if (!BulletDirection.IsEmpty && CanShoot)
             {
-                GameFieldModel gameModel = ((GameFieldModel)GameModel);
-
                 OnStateChanged(PlayerAction.Fire.ToString());
-                gameModel.CreateBullet(this);
-                fireballReloadingTime = TimeSpan.FromMilliseconds(0);
+                ((GameFieldModel)GameModel).CreateBullet(this);
+                fireballReloadingTime = TimeSpan.Zero;
                 movementDirectionBeforeShoot = MovingDirection;
-                Animator.PlayEffect("DiggerFire", false);
+                Animator.PlayEffect(GameSettings.DiggerFireSound, false);
                 fired = true;
             }
 
@@ -220,7 +217,7 @@ namespace Cylarel.Digger.Engine
             base.OnStateChanged(propertyName);
             if (IsBroken)
             {
-                Animator.PlaySound("DiggerDies", false);
+                Animator.PlaySound(GameSettings.DiggerDiesSound, false);
             }
         }
 

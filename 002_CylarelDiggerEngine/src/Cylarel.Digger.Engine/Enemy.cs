@@ -10,7 +10,7 @@ namespace Cylarel.Digger.Engine {
         private const int StepsBeforeRouteCalculation = 4;
         private EneyMode enemyMode = EneyMode.Nobbin;
         private int gameScore = 250;
-        private TimeSpan enemyInSameModeLifetime = TimeSpan.FromMilliseconds(0);
+        private TimeSpan enemyInSameModeLifetime = TimeSpan.Zero;
         #endregion
 
         #region Properties
@@ -26,7 +26,7 @@ namespace Cylarel.Digger.Engine {
         public Enemy(string name, BaseAnimatedFieldModel field, TimeSpan movementDuration, IObjectAnimator animator)
             : base(name, field, movementDuration, animator) {
             IsBreakable = true;
-            RegisterStateProperty("Mode");
+            RegisterStateProperty(nameof(Mode));
         }
 
         #endregion
@@ -39,7 +39,7 @@ namespace Cylarel.Digger.Engine {
             set {
                 enemyMode = value;
                 gameScore = enemyMode == EneyMode.Nobbin ? 250 : 400;
-                OnPropertyChanged("Mode");
+                OnPropertyChanged(nameof(Mode));
             }
         }
 
@@ -258,7 +258,7 @@ namespace Cylarel.Digger.Engine {
         }
 
         private void SwitchEnemyMode() {
-            enemyInSameModeLifetime = TimeSpan.FromMilliseconds(0);
+            enemyInSameModeLifetime = TimeSpan.Zero;
             Mode = Mode == EneyMode.Nobbin ? EneyMode.Hobbin : EneyMode.Nobbin;
         }
         #endregion

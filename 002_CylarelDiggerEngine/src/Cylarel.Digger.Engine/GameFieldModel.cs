@@ -52,7 +52,7 @@ namespace Cylarel.Digger.Engine
 			private set
 			{
 				availablePlayerObjects = value;
-				OnPropertyChanged("AvailablePlayerObjects");
+				OnPropertyChanged(nameof(AvailablePlayerObjects));
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace Cylarel.Digger.Engine
 			private set
 			{
 				levelDefinition = value;
-				OnPropertyChanged("Level");
+				OnPropertyChanged(nameof(Level));
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace Cylarel.Digger.Engine
 		public Enemy CreateEnemy(EneyMode enemyMode, Coordinates cell, IObjectAnimator animator)
 		{
 			totalEnemyAppeared++;
-			var enemy = new Enemy(string.Format("{0}_{1}", "Enemy", totalEnemyAppeared), this,
+			var enemy = new Enemy(string.Format("{0}_{1}", GameSettings.EnemyObjectName, totalEnemyAppeared), this,
 				GameTimings.Enemy.MovementDuration, animator)
 			{
 				Cell = cell,
@@ -164,7 +164,7 @@ namespace Cylarel.Digger.Engine
 				return;
 			}
 			UpdateNumberOfAvailablePlayerObjects(1);
-			scoreToGetNextExtraLife += 20000;
+			scoreToGetNextExtraLife += ExtraLifeScoreStep;
 		}
 
 		public override void InitGame(bool setupPretenderBar = true)
@@ -230,7 +230,7 @@ namespace Cylarel.Digger.Engine
 					if (gold.CanMoveInDirection(movingDirection))
 					{
 						gold.MovingDirection = movingDirection;
-						gold.UpdatePosition(TimeSpan.FromSeconds(0.0));
+						gold.UpdatePosition(TimeSpan.Zero);
 						result = true;
 					}
 				}
@@ -271,13 +271,13 @@ namespace Cylarel.Digger.Engine
 
 		internal void StartBonusMode()
 		{
-			bonusModeElapsedTime = TimeSpan.FromMilliseconds(0.0);
+			bonusModeElapsedTime = TimeSpan.Zero;
 		}
 
 		internal void UpdateNumberOfAvailablePlayerObjects(int incrementOrDecrementNumber)
 		{
 			AvailablePlayerObjects += incrementOrDecrementNumber;
-			OnPropertyChanged("AvailablePlayerObjects");
+			OnPropertyChanged(nameof(AvailablePlayerObjects));
 			if (AvailablePlayerObjects == 0)
 			{
 				ProcessBestResult();
@@ -287,7 +287,7 @@ namespace Cylarel.Digger.Engine
 		protected override void ClearLevelCounters()
 		{
 			bonusModeElapsedTime = null;
-			enemyAppearanceElapsedTime = TimeSpan.FromMilliseconds(0.0);
+			enemyAppearanceElapsedTime = TimeSpan.Zero;
 			totalEnemyAppeared = 0;
 		}
 
@@ -306,11 +306,7 @@ namespace Cylarel.Digger.Engine
 					Level.NestList.Add(baseModel.Coordinates);
 				}
 			}
-			var cellModelLoaded = CellModelLoaded;
-			if (cellModelLoaded != null)
-			{
-				cellModelLoaded(this, new ValueChangedEventArgs<CellModel>(null, (CellModel)baseModel));
-			}
+			CellModelLoaded?.Invoke(this, new ValueChangedEventArgs<CellModel>(null, (CellModel)baseModel));
 		}
 
 		protected override void OnCellSaving(BaseCellModel cellModel)
@@ -358,7 +354,7 @@ namespace Cylarel.Digger.Engine
 			}
 			var coordinates = (Level.NestList.Count != 1) ? Level.NestList[random.Next(Level.NestList.Count)] : Level.NestList[0];
 			CreateEnemy(EneyMode.Nobbin, coordinates, null);
-			enemyAppearanceElapsedTime = TimeSpan.FromMilliseconds(0.0);
+			enemyAppearanceElapsedTime = TimeSpan.Zero;
 			if (totalEnemyAppeared >= Level.TotalMonstersCount)
 			{
 				coordinates = ((Level.NestList.Count != 1) ? Level.NestList[random.Next(Level.NestList.Count)] : Level.NestList[0]);
@@ -410,7 +406,7 @@ namespace Cylarel.Digger.Engine
 				return;
 			}
 			SaveLevelState();
-			scoreToGetNextExtraLife = 20000 * (PretenderBar.Value / 20000 + 1);
+			scoreToGetNextExtraLife = ExtraLifeScoreStep * (PretenderBar.Value / ExtraLifeScoreStep + 1);
 		}
 
 		protected override void SaveGameFieldState(System.Xml.Linq.XElement gameFieldElt)

@@ -14,7 +14,7 @@ namespace Cylarel.Digger.Engine
 			IObjectAnimator animator) : base(name, field, movementDuration, animator)
 		{
 			IsBreakable = true;
-			RegisterStateProperty("IsMoving");
+			RegisterStateProperty(nameof(IsMoving));
 		}
 
 		public override bool CanBeBrokenBy(BaseAnimatedObject destroyer)
@@ -126,7 +126,7 @@ namespace Cylarel.Digger.Engine
 			base.OnStateChanged(propertyName);
 			if (IsBroken)
 			{
-				Animator.PlayEffect("GoldBroken", false);
+				Animator.PlayEffect(GameSettings.GoldBrokenSound, false);
 			}
 		}
 
