@@ -17,16 +17,16 @@ namespace Cylarel.FieldGamesCommonUI
         {
             var result = Rect.Empty;
 
-            var moveObject = animatedObject.Animator as BaseAnimator;
-            if (moveObject != null)
+            var animator = animatedObject.Animator as BaseAnimator;
+            if (animator != null)
             {
-                if (moveObject.DesiredSize.IsValid)
+                if (animator.DesiredSize.IsValid)
                 {
-                    moveObject.DesiredLocation = animatedObject.MapToViewport().ToVector2();
+                    animator.DesiredLocation = animatedObject.MapToViewport().ToVector2();
 
-                    var location = moveObject.GetAbsoluteLocation(LevelSize);
+                    var location = animator.GetAbsoluteLocation(LevelSize);
                     location += ViewportLocation;
-                    var size = moveObject.GetAbsoluteSize(LevelSize);
+                    var size = animator.GetAbsoluteSize(LevelSize);
                     result = new Rect(location, size);
                 }
             }

@@ -27,14 +27,14 @@ namespace Cylarel.FieldGamesCommonUI
                 cellSize = value;
                 foreach (var o in Model.AllObjects)
                 {
-                    var a = o.Animator as MovingObjectAnimator;
-                    if (a != null)
-                        a.InvalidateMeasure(false);
+                    var movingAnimator = o.Animator as MovingObjectAnimator;
+                    if (movingAnimator != null)
+                        movingAnimator.InvalidateMeasure(false);
                     else
                     {
-                        var b = o.Animator as SpineObjectAnimator;
-                        if (b != null)
-                            b.InvalidateMeasure(false);
+                        var spineAnimator = o.Animator as SpineObjectAnimator;
+                        if (spineAnimator != null)
+                            spineAnimator.InvalidateMeasure(false);
                     }
                 }
             }
@@ -51,11 +51,11 @@ namespace Cylarel.FieldGamesCommonUI
             double h = 0;
             double w = 0;
 
-            var fm = Model as BaseAnimatedFieldModel;
-            if (fm != null)
+            var fieldModel = Model as BaseAnimatedFieldModel;
+            if (fieldModel != null)
             {
-                h += fm.Height;
-                w += fm.Width;
+                h += fieldModel.Height;
+                w += fieldModel.Width;
             }
             foreach (var p in DockedPanels)
             {
@@ -74,7 +74,7 @@ namespace Cylarel.FieldGamesCommonUI
         protected override void MeasureDockPanels()
         {
             Size size = GetTotalCellsCount();
-            var availbaleSize = new Rect(0, 0, size.Width * RelativeCellSize.Width, size.Height * RelativeCellSize.Height);
+            var availableArea = new Rect(0, 0, size.Width * RelativeCellSize.Width, size.Height * RelativeCellSize.Height);
 
             // Now calculate each panel's measured object
             foreach (var p in DockedPanels)
@@ -83,29 +83,29 @@ namespace Cylarel.FieldGamesCommonUI
                 switch (p.Style.Dock)
                 {
                     case Dock.Left:
-                        p.DesiredLocation = availbaleSize.TopLeft;
-                        p.DesiredSize = new Size(psize.Width * RelativeCellSize.Width, availbaleSize.Size.Height);
-                        availbaleSize.Location = new Vector2(availbaleSize.Location.X + p.DesiredSize.Width, availbaleSize.Location.Y);
-                        availbaleSize.Size = new Size(availbaleSize.Size.Width - p.DesiredSize.Width, availbaleSize.Size.Height);
+                        p.DesiredLocation = availableArea.TopLeft;
+                        p.DesiredSize = new Size(psize.Width * RelativeCellSize.Width, availableArea.Size.Height);
+                        availableArea.Location = new Vector2(availableArea.Location.X + p.DesiredSize.Width, availableArea.Location.Y);
+                        availableArea.Size = new Size(availableArea.Size.Width - p.DesiredSize.Width, availableArea.Size.Height);
                         break;
 
                     case Dock.Right:
-                        p.DesiredLocation = availbaleSize.TopRight - (psize.ToVector2() * RelativeCellSize.ToVector2());
-                        p.DesiredSize = new Size(psize.Width * RelativeCellSize.Width, availbaleSize.Size.Height);
-                        availbaleSize.Size = new Size(availbaleSize.Size.Width - p.DesiredSize.Width, availbaleSize.Size.Height);
+                        p.DesiredLocation = availableArea.TopRight - (psize.ToVector2() * RelativeCellSize.ToVector2());
+                        p.DesiredSize = new Size(psize.Width * RelativeCellSize.Width, availableArea.Size.Height);
+                        availableArea.Size = new Size(availableArea.Size.Width - p.DesiredSize.Width, availableArea.Size.Height);
                         break;
 
                     case Dock.Top:
-                        p.DesiredLocation = availbaleSize.TopLeft;
-                        p.DesiredSize = new Size(availbaleSize.Size.Width, psize.Height * RelativeCellSize.Height);
-                        availbaleSize.Location = new Vector2(availbaleSize.Location.X, availbaleSize.Location.Y + p.DesiredSize.Height);
-                        availbaleSize.Size = new Size(availbaleSize.Size.Width, availbaleSize.Size.Height - p.DesiredSize.Height);
+                        p.DesiredLocation = availableArea.TopLeft;
+                        p.DesiredSize = new Size(availableArea.Size.Width, psize.Height * RelativeCellSize.Height);
+                        availableArea.Location = new Vector2(availableArea.Location.X, availableArea.Location.Y + p.DesiredSize.Height);
+                        availableArea.Size = new Size(availableArea.Size.Width, availableArea.Size.Height - p.DesiredSize.Height);
                         break;
 
                     case Dock.Bottom:
-                        p.DesiredLocation = availbaleSize.BottomLeft - (psize.ToVector2() * RelativeCellSize.ToVector2());
-                        p.DesiredSize = new Size(availbaleSize.Size.Width, psize.Height * RelativeCellSize.Height);
-                        availbaleSize.Size = new Size(availbaleSize.Size.Width, availbaleSize.Size.Height - p.DesiredSize.Height);
+                        p.DesiredLocation = availableArea.BottomLeft - (psize.ToVector2() * RelativeCellSize.ToVector2());
+                        p.DesiredSize = new Size(availableArea.Size.Width, psize.Height * RelativeCellSize.Height);
+                        availableArea.Size = new Size(availableArea.Size.Width, availableArea.Size.Height - p.DesiredSize.Height);
                         break;
                 }
                 p.Measure(this, Canvas.GetAbsoluteSize(Canvas.Size));

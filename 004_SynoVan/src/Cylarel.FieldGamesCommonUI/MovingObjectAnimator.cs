@@ -96,14 +96,14 @@ namespace Cylarel.FieldGamesCommonUI
         {
             var result = false;
 
-            var o = otherObject as MovingObjectAnimator;
-            if (o != null)
-                result = DestinationRect.IntersectWith(o.DestinationRect, toleranceLevel);
+            var animator = otherObject as MovingObjectAnimator;
+            if (animator != null)
+                result = DestinationRect.IntersectWith(animator.DestinationRect, toleranceLevel);
             else
             {
-                var o2 = otherObject as SpineObjectAnimator;
-                if (o2 != null)
-                    result = o2.IntersectWith(this, toleranceLevel);
+                var spineObjectAnimator = otherObject as SpineObjectAnimator;
+                if (spineObjectAnimator != null)
+                    result = spineObjectAnimator.IntersectWith(this, toleranceLevel);
             }
             return result;
         }
@@ -113,9 +113,9 @@ namespace Cylarel.FieldGamesCommonUI
             AnimationMeasure.Measure(gamePanel);
             if (!DesiredSize.IsValid)
             {
-                var o = gamePanel as GameFieldPanel;
-                if (o != null)
-                    DesiredSize = o.RelativeCellSize;
+                var fieldGamePanel = gamePanel as GameFieldPanel;
+                if (fieldGamePanel != null)
+                    DesiredSize = fieldGamePanel.RelativeCellSize;
                 else
                     DesiredSize = new Size(AnimatedObject.Size.Width, AnimatedObject.Size.Height);
             }

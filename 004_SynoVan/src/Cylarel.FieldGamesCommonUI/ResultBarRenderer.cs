@@ -179,8 +179,8 @@ namespace Cylarel.FieldGamesCommonUI
                     (Style.Orientation == Controls.Orientation.Vertical ? gameField.RelativeCellSize.Height + headerScoreIndent : 0);
 
             var maxValue = Model.Max;
-            var maxSize = maxValue > 0 ? Math.Min(Model.Value, Model.Max) : Model.Value;
-            var barSize = maxValue > 0 ? maxSize * barContainerSize / maxValue : maxSize > 0 ? barContainerSize : 0;
+            var shownValue = maxValue > 0 ? Math.Min(Model.Value, Model.Max) : Model.Value;
+            var barSize = maxValue > 0 ? shownValue * barContainerSize / maxValue : shownValue > 0 ? barContainerSize : 0;
             barSize = Math.Max(barSize, 0);
 
             Rect scoreBarRect;

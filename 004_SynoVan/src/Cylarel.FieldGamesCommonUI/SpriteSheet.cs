@@ -25,9 +25,9 @@ namespace Cylarel.FieldGamesCommonUI
 
         public int SpriteCount { get; private set; } = 1;
 
-        public static SpriteSheet Load(ContentManager device, AnimatorParameters parameters)
+        public static SpriteSheet Load(ContentManager content, AnimatorParameters parameters)
         {
-            return new SpriteSheet(device.Load<Texture2D>(parameters.ImageUri), parameters);
+            return new SpriteSheet(content.Load<Texture2D>(parameters.ImageUri), parameters);
         }
 
         public void Dispose()

@@ -28,14 +28,14 @@ namespace Cylarel.FieldGamesCommonUI.Controls
         /// <summary>
         /// Количество добавленных элементов.
         /// </summary>
-        private int nbb;
+        private int addedCount;
         #endregion // Поля
 
         #region Методы
 
         public void Add(Vector2 point)
         {
-            if (nbb == 0)
+            if (addedCount == 0)
             {
                 boundingBoxRect = new Rect(point, Size.Empty);
             }
@@ -43,7 +43,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
             {
                 boundingBoxRect.Union(point);
             }
-            nbb++;
+            addedCount++;
         }
         public void Add(IEnumerable<Vector2> points)
         {
@@ -54,7 +54,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
         }
         public void Add(Rect rect)
         {
-            if (nbb == 0)
+            if (addedCount == 0)
             {
                 boundingBoxRect = new Rect(rect.X, rect.Y, rect.Width, rect.Height);
             }
@@ -62,7 +62,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
             {
                 boundingBoxRect.Union(rect);
             }
-            nbb++;
+            addedCount++;
         }
         #endregion
     }

@@ -10,10 +10,10 @@ namespace Cylarel.FieldGamesCommonUI.Controls
 
         public TouchPadRenderer()
         {
-            var command = ClickableRegions.FirstOrDefault();
-            if(command != null)
+            var region = ClickableRegions.FirstOrDefault();
+            if(region != null)
             {
-                command.PointerMoveCommand = new GameObjectCommand { Executor = this, Id = "PointerMoveCommand" };
+                region.PointerMoveCommand = new GameObjectCommand { Executor = this, Id = "PointerMoveCommand" };
             }
         }
 

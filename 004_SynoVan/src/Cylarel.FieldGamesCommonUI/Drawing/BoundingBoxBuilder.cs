@@ -14,7 +14,7 @@ namespace Cylarel.FieldGamesCommonUI.Drawing
         /// <summary>
         /// Габаритный прямоугольник.
         /// </summary>
-        public Rect BoundingBox => bb;
+        public Rect BoundingBox => boundingBoxRect;
 
         #endregion // Вычисляемые свойства
 
@@ -23,27 +23,27 @@ namespace Cylarel.FieldGamesCommonUI.Drawing
         /// <summary>
         /// Габаритный прямоугольник.
         /// </summary>
-        private Rect bb = Rect.Empty;
+        private Rect boundingBoxRect = Rect.Empty;
 
         /// <summary>
         /// Количество добавленных элементов.
         /// </summary>
-        private int nbb;
+        private int addedCount;
         #endregion // Поля
 
         #region Методы
 
         public void Add(Vector2 point)
         {
-            if (nbb == 0)
+            if (addedCount == 0)
             {
-                bb = new Rect(point, Size.Empty);
+                boundingBoxRect = new Rect(point, Size.Empty);
             }
             else
             {
-                bb.Union(point);
+                boundingBoxRect.Union(point);
             }
-            nbb++;
+            addedCount++;
         }
         public void Add(IEnumerable<Vector2> points)
         {
@@ -54,15 +54,15 @@ namespace Cylarel.FieldGamesCommonUI.Drawing
         }
         public void Add(Rect rect)
         {
-            if (nbb == 0)
+            if (addedCount == 0)
             {
-                bb = new Rect(rect.TopLeft, rect.Size);
+                boundingBoxRect = new Rect(rect.TopLeft, rect.Size);
             }
             else
             {
-                bb.Union(rect);
+                boundingBoxRect.Union(rect);
             }
-            nbb++;
+            addedCount++;
         }
         #endregion
     }

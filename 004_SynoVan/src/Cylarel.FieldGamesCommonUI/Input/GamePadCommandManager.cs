@@ -26,11 +26,11 @@ namespace Cylarel.FieldGamesCommonUI.Input
                 lastState = currentState;
                 currentState = GamePad.GetState(PlayerIndex);
 
-                foreach (var buttonCommand in gamePadCommands)
+                foreach (var gamePadCommand in gamePadCommands)
                 {
-                    if (buttonCommand is GamePadButtonCommand goc)
+                    if (gamePadCommand is GamePadButtonCommand buttonCommand)
                     {
-                        var command = goc.GetCommand(lastState, currentState);
+                        var command = buttonCommand.GetCommand(lastState, currentState);
                         if (command != null)
                         {
                             gameModel.Execute(command);

@@ -16,14 +16,14 @@ namespace Cylarel.FieldGamesCommonUI.Input
                 lastState = currentState;
                 currentState = Mouse.GetState();
 
-                var vector2Current = new Vector2(currentState.X, currentState.Y);
-                var currentRegion = gamePanel.GetRegionByLocation(vector2Current);
+                var currentLocation = new Vector2(currentState.X, currentState.Y);
+                var currentRegion = gamePanel.GetRegionByLocation(currentLocation);
                 if (lastState.LeftButton == ButtonState.Pressed && currentState.LeftButton == ButtonState.Pressed)
                 {
                     if (lastState.X != currentState.X || lastState.Y != currentState.Y)
                     {
-                        var vector2Previous = new Vector2(lastState.X, lastState.Y);
-                        var previousRegion = gamePanel.GetRegionByLocation(vector2Previous);
+                        var previousLocation = new Vector2(lastState.X, lastState.Y);
+                        var previousRegion = gamePanel.GetRegionByLocation(previousLocation);
 
                         if (currentRegion != previousRegion)
                         {
@@ -38,8 +38,8 @@ namespace Cylarel.FieldGamesCommonUI.Input
                             {
                                 currentRegion.PointerMoveCommand.CommandParameters = new PointerMoveCommandParameters()
                                 {
-                                    Location = vector2Current,
-                                    PreviousLocation = vector2Previous,
+                                    Location = currentLocation,
+                                    PreviousLocation = previousLocation,
                                 };
                                 ExecuteCommand(gamePanel, previousRegion.Owner, previousRegion.PointerMoveCommand);
                             }

@@ -65,13 +65,13 @@ namespace Cylarel.FieldGamesCommonUI.Media
         public static Shader ToShader(this GradientBrush brush, Context context, Rect boundingBox)
         {
             Shader shader = null;
-            if (brush is LinearGradientBrush lgb)
+            if (brush is LinearGradientBrush linearBrush)
             {
-                shader = lgb.ToShader(context, boundingBox);
+                shader = linearBrush.ToShader(context, boundingBox);
             }
-            else if (brush is RadialGradientBrush rgb)
+            else if (brush is RadialGradientBrush radialBrush)
             {
-                shader = rgb.ToShader(context, boundingBox);
+                shader = radialBrush.ToShader(context, boundingBox);
             }
 
             return shader;
@@ -79,21 +79,21 @@ namespace Cylarel.FieldGamesCommonUI.Media
 
         public static Shader ToShader(this LinearGradientBrush brush, Context context, Rect boundingBox)
         {
-            var point = brush.GetGradientPoints(boundingBox);
+            var points = brush.GetGradientPoints(boundingBox);
             var tileMode = brush.GetTileMode();
 
-            return new LinearGradient(point.StartPoint.X, point.StartPoint.Y, point.EndPoint.X, point.EndPoint.Y,
+            return new LinearGradient(points.StartPoint.X, points.StartPoint.Y, points.EndPoint.X, points.EndPoint.Y,
                 brush.GradientStops.OrderBy(gs => gs.Offset).Select(gs => gs.Color.ToAndroidColor().ToArgb()).ToArray(),
                 brush.GradientStops.OrderBy(gs => gs.Offset).Select(gs => (float) gs.Offset).ToArray(),
                 tileMode);
         }
 
-        public static Shader ToShader(this RadialGradientBrush brush, Context context, Rect boudningBox)
+        public static Shader ToShader(this RadialGradientBrush brush, Context context, Rect boundingBox)
         {
-            var point = brush.GetGradientPoints(boudningBox);
+            var points = brush.GetGradientPoints(boundingBox);
             var tileMode = brush.GetTileMode();
 
-            return new RadialGradient(point.Center.X, point.Center.Y, point.Radius,
+            return new RadialGradient(points.Center.X, points.Center.Y, points.Radius,
                 brush.GradientStops.OrderBy(gs => gs.Offset).Select(gs => gs.Color.ToAndroidColor().ToArgb()).ToArray(),
                 brush.GradientStops.OrderBy(gs => gs.Offset).Select(gs => (float)gs.Offset).ToArray(),
                 tileMode);

@@ -8,7 +8,7 @@ namespace Cylarel.FieldGamesCommonUI.Media
 {
     public static class PaintExtensions
     {
-        public static void SetBrush(this Paint paint, Context context, Brush brush, Rect boudningBox)
+        public static void SetBrush(this Paint paint, Context context, Brush brush, Rect boundingBox)
         {
             paint.SetShader(null);
 
@@ -18,7 +18,7 @@ namespace Cylarel.FieldGamesCommonUI.Media
                 {
                     if (gBrush.GradientStops.Count > 1)
                     {
-                        var shader = gBrush.ToShader(context, boudningBox);
+                        var shader = gBrush.ToShader(context, boundingBox);
                         if (!brush.Transform.IsIdentity)
                         {
                             Matrix matrix = new Matrix();
@@ -42,7 +42,7 @@ namespace Cylarel.FieldGamesCommonUI.Media
                 }
                 else if (brush is ImageBrush iBrush)
                 {
-                    var shader = iBrush.ToShader(context, boudningBox);
+                    var shader = iBrush.ToShader(context, boundingBox);
                     paint.SetShader(shader);
                 }
                 else if (brush is SolidColorBrush solidColorBrush)
