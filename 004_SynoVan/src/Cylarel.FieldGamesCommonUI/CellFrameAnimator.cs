@@ -92,7 +92,7 @@ namespace Cylarel.FieldGamesCommonUI
                 var fieldGamePanel = gamePanel as GameFieldPanel;
                 if (fieldGamePanel != null)
                 {
-                    var frame = new Rect(new Vector2(0, 0), fieldGamePanel.CellSize);
+                    var frame = new Rect(Vector2.Zero, fieldGamePanel.CellSize);
                     cachedTexture = Utilities.CreateRectangleTexture(gamePanel, frame, this.StrokeThickness, this.Style);
                 }
             }

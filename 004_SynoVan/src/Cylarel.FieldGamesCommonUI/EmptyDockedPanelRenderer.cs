@@ -7,7 +7,7 @@ namespace Cylarel.FieldGamesCommonUI
     {
         public override Size GetSizeInCells()
         {
-            return new Size(0, 0);
+            return Size.Empty;
         }
 
         public override void Render(BaseGamePanel gamePanel, SpriteBatch spriteBatch, GameTime gameTime)

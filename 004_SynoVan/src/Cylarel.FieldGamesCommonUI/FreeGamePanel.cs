@@ -14,7 +14,7 @@ namespace Cylarel.FieldGamesCommonUI
         protected override void MeasureMajorContainers()
         {
             this.Surface.DesiredSize = new Size(1, 1);
-            this.Surface.DesiredLocation = new Vector2(0, 0);
+            this.Surface.DesiredLocation = Vector2.Zero;
         }
 
         #endregion Methods

@@ -12,7 +12,7 @@ namespace Cylarel.FieldGamesCommonUI
     {
         public static Vector2 ToVector2(this Size size)
         {
-            return new Vector2((float)size.Width, (float)size.Height);
+            return new Vector2(size.Width, size.Height);
         }
 
         public static Vector2 ToVector2(this Position position)

@@ -18,14 +18,12 @@ namespace Cylarel.FieldGamesCommonUI
 
         public Vector2 GetAbsoluteLocation(Size availableSize)
         {
-            var result = ( MeasuredParent?.GetAbsoluteLocation(availableSize) ?? Vector2.Zero) + new Vector2((DesiredLocation.X + (float)Margin.Left) * availableSize.Width, (DesiredLocation.Y + (float)Margin.Top) * availableSize.Height);
-            return result;
+            return ( MeasuredParent?.GetAbsoluteLocation(availableSize) ?? Vector2.Zero) + new Vector2((DesiredLocation.X + (float)Margin.Left) * availableSize.Width, (DesiredLocation.Y + (float)Margin.Top) * availableSize.Height);
         }
 
         public Size GetAbsoluteSize(Size availableSize)
         {
-            var result = new Size((DesiredSize.Width - (Margin.Left + Margin.Right)) * availableSize.Width, (DesiredSize.Height - (Margin.Top + Margin.Bottom)) * availableSize.Height);
-            return result;
+            return new Size((DesiredSize.Width - (Margin.Left + Margin.Right)) * availableSize.Width, (DesiredSize.Height - (Margin.Top + Margin.Bottom)) * availableSize.Height);
         }
 
         #endregion Methods

@@ -12,7 +12,7 @@ namespace Cylarel.FieldGamesCommonUI
         #region Fields
 
         private TimeSpan? spriteUpdateDuration;
-        private TimeSpan lastSpriteUpdate = TimeSpan.FromMilliseconds(0);
+        private TimeSpan lastSpriteUpdate = TimeSpan.Zero;
         private int spriteCount = 1;
 
         #endregion Fields
@@ -197,7 +197,7 @@ namespace Cylarel.FieldGamesCommonUI
             StartSpriteIdx = startIdx;
             SpriteCount = sequenceLength;
             SpriteIdx = startIdx - 1;
-            lastSpriteUpdate = TimeSpan.FromMilliseconds(0);
+            lastSpriteUpdate = TimeSpan.Zero;
         }
 
         protected virtual void OnSpriteLoopCompleted()

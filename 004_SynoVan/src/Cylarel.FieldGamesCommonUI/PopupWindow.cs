@@ -31,7 +31,7 @@ namespace Cylarel.FieldGamesCommonUI
         {
             if (CachedTexture == null)
             {
-                var dest = new Rect(new Vector2(0, 0), Size);
+                var dest = new Rect(Vector2.Zero, Size);
                 CachedTexture = Utilities.CreateRectangleTexture(gamePanel, dest, StrokeThickness, Style);
             }
         }

@@ -110,7 +110,7 @@ namespace Cylarel.FieldGamesCommonUI
                 {
                     var textAreaSize = new Size(gameField.RelativeCellSize.Width, gameField.RelativeCellSize.Height / 3);
 
-                    titleText.DesiredLocation = new Vector2(0, 0);
+                    titleText.DesiredLocation = Vector2.Zero;
                     titleText.DesiredSize = textAreaSize;
 
                     nameText.DesiredLocation = new Vector2(0, titleText.DesiredLocation.Y + titleText.DesiredSize.Height);
@@ -193,7 +193,7 @@ namespace Cylarel.FieldGamesCommonUI
             }
             else
             {
-                scoreBarRect = new Rect(0, (float)gameField.RelativeCellSize.Height + (float)strokeIndent / 2, (float)barSize, (float)(gameField.RelativeCellSize.Height - strokeIndent));
+                scoreBarRect = new Rect(0, gameField.RelativeCellSize.Height + (float)strokeIndent / 2, (float)barSize, (float)(gameField.RelativeCellSize.Height - strokeIndent));
             }
 
             return scoreBarRect;
@@ -215,8 +215,7 @@ namespace Cylarel.FieldGamesCommonUI
             }
             else
             {
-                var barText = $"{Model.Title}: {Model.UserName} {Model.Value}";
-                titleText.Text = barText;
+                titleText.Text = $"{Model.Title}: {Model.UserName} {Model.Value}";
                 nameText.Text = null;
                 valueText.Text = null;
             }

@@ -17,7 +17,7 @@ namespace Cylarel.FieldGamesCommonUI
     {
         private readonly SkeletonRenderer skeletonRenderer;
         private readonly SkeletonBounds bounds = new SkeletonBounds();
-        private Vector2 dimensionScale = new Vector2(1, 1);
+        private Vector2 dimensionScale = Vector2.One;
         private bool disposedValue;
 
         public SpineObjectAnimator(BaseGamePanel gamePanel, Effect spineEffect)

@@ -39,10 +39,8 @@ namespace Cylarel.FieldGamesCommonUI
             var row = sprite / spritesPerRow;
             var column = sprite % spritesPerRow;
 
-            var rect = new Rect(new Vector2(AnimatorParameters.FirstSpriteShift.Width + AnimatorParameters.SpriteSize.Width * column,
+            return new Rect(new Vector2(AnimatorParameters.FirstSpriteShift.Width + AnimatorParameters.SpriteSize.Width * column,
                                                     AnimatorParameters.FirstSpriteShift.Height + AnimatorParameters.SpriteSize.Height * row), AnimatorParameters.SpriteSize);
-
-            return rect;
         }
     }
 }

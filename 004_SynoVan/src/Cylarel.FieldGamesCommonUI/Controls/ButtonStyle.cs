@@ -100,7 +100,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                 PressedImage = gameField.Content.Load<Texture2D>(pressedImageUri);
             }
 
-            Stroke = Stroke ?? new Media.SolidColorBrush(new Color(255, 0, 0, 255));
+            Stroke = Stroke ?? new Media.SolidColorBrush(Color.Red);
 
             base.LoadResources(gameField);
         }

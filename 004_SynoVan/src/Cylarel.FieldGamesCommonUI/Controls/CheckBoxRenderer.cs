@@ -39,7 +39,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
 
                 if(checkBoxImage != null)
                 {
-                    var imageClip = new Rect(new Vector2(0, 0), new Size(checkBoxImage.Width, checkBoxImage.Height));
+                    var imageClip = new Rect(Vector2.Zero, new Size(checkBoxImage.Width, checkBoxImage.Height));
                     spriteBatch.Draw(checkBoxImage, drawRect.ToRectangle(), imageClip.ToRectangle(), Color.White);
                 }
             }

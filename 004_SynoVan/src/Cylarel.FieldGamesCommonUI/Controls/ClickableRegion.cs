@@ -100,8 +100,8 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                 for (var i = 1; i < AbsolutePoints.Count - 1; i++)
                 {
                     InlineIndexBuffer.Add(0);
-                    InlineIndexBuffer.Add((short)i);
-                    InlineIndexBuffer.Add((short)(i + 1));
+                    InlineIndexBuffer.Add(i);
+                    InlineIndexBuffer.Add(i + 1);
                 }
             }
             else if(polygon.Count > 2 && PolygonMath.IsSimplePolygon(polygon))
@@ -139,9 +139,9 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                     }
                     if (!inTriangle && ((v1.Value.Vertex - v0.Value.Vertex).Skew(v2.Value.Vertex - v0.Value.Vertex) * area > 0))
                     {
-                        InlineIndexBuffer.Add((short)v0.Value.Index);
-                        InlineIndexBuffer.Add((short)v1.Value.Index);
-                        InlineIndexBuffer.Add((short)v2.Value.Index);
+                        InlineIndexBuffer.Add(v0.Value.Index);
+                        InlineIndexBuffer.Add(v1.Value.Index);
+                        InlineIndexBuffer.Add(v2.Value.Index);
                         var vDelete = v1;
                         v1 = v1.NextOrFirst();
                         v2 = v2.NextOrFirst();
@@ -154,9 +154,9 @@ namespace Cylarel.FieldGamesCommonUI.Controls
                         v2 = v1.NextOrFirst();
                     }
                 }
-                InlineIndexBuffer.Add((short)v0.Value.Index);
-                InlineIndexBuffer.Add((short)v1.Value.Index);
-                InlineIndexBuffer.Add((short)v2.Value.Index);
+                InlineIndexBuffer.Add(v0.Value.Index);
+                InlineIndexBuffer.Add(v1.Value.Index);
+                InlineIndexBuffer.Add(v2.Value.Index);
                 vertexList.Clear();
             }
             polygon.Clear();

@@ -9,7 +9,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
         {
             if (CachedTexture == null)
             {
-                var rect = new Rect(new Vector2(0, 0), Size);
+                var rect = new Rect(Vector2.Zero, Size);
                 CachedTexture = Utilities.CreateEllipseTexture(gamePanel, rect, StrokeThickness, Style);
             }
         }

@@ -21,7 +21,7 @@ namespace Cylarel.FieldGamesCommonUI.Controls
         {
             if (CachedTexture == null)
             {
-                var rect = new Rect(new Vector2(0, 0), Size);
+                var rect = new Rect(Vector2.Zero, Size);
                 CachedTexture = Utilities.CreateRectangleTexture(gamePanel, rect, StrokeThickness, Style);
             }
         }

@@ -15,13 +15,11 @@ namespace Cylarel.FieldGamesCommonUI.Media
             var startPoint = StartPoint.GetAbsolutePoint(MappingMode, rect);
             var endPoint = EndPoint.GetAbsolutePoint(MappingMode, rect);
 
-            var result = new LinearGradientPoints
+            return new LinearGradientPoints
             {
                 EndPoint = endPoint,
                 StartPoint = startPoint
             };
-
-            return result;
         }
 
         public class LinearGradientPoints

@@ -23,14 +23,12 @@ namespace Cylarel.FieldGamesCommonUI.Media
             
             var radiusPoint = new Vector2(RadiusX, RadiusY).GetAbsolutePoint(MappingMode, rect) - rect.Location;
 
-            var result = new RadialGradientPoints
+            return new RadialGradientPoints
             {
                 Center = center,
                 GradientOrigin = gradientOrigin,
                 Radius = Math.Min(radiusPoint.X, radiusPoint.Y)
             };
-
-            return result;
         }
 
         public class RadialGradientPoints

@@ -97,7 +97,7 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
                     clearResultsListButton.DesiredLocation =
                         new Vector2(
                             0,
-                            (float)headerText.DesiredSize.Height + (float)headerText.Style.Margin.Bottom + (float)clearResultsListButton.Style.Margin.Top);
+                            headerText.DesiredSize.Height + (float)headerText.Style.Margin.Bottom + (float)clearResultsListButton.Style.Margin.Top);
                     clearResultsListButton.DesiredSize = new Size(controlWidth, Style.ButtonHeight);
 
                     Size resultItemSize = new Size(controlWidth, itemSize.Height);
@@ -172,7 +172,7 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
                     {
                         using (Texture2D controlTexture = Utilities.CreateRectangleTexture(gamePanel, controlRect, StrokeThickness, Style))
                         {
-                            Rect textureRect = new Rect(new Vector2(0, 0), new Size(controlTexture.Width, controlTexture.Height));
+                            Rect textureRect = new Rect(Vector2.Zero, new Size(controlTexture.Width, controlTexture.Height));
                             spriteBatch.Draw(controlTexture, controlRect.ToRectangle(), textureRect.ToRectangle(), Color.White);
                         }
                     }
@@ -204,6 +204,6 @@ namespace Cylarel.FieldGamesCommonUI.ResultList
 
         private readonly BaseAnimatedGameModel gameModel;
         private readonly Button clearResultsListButton = new Button();
-        private readonly TextBlock headerText = new TextBlock() { DesiredLocation = new Vector2(0, 0), HorizontalAlignment = Controls.HorizontalAlignment.Center, Text = "Best results" };
+        private readonly TextBlock headerText = new TextBlock() { DesiredLocation = Vector2.Zero, HorizontalAlignment = Controls.HorizontalAlignment.Center, Text = "Best results" };
     }
 }
