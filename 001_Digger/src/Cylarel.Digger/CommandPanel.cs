@@ -25,22 +25,16 @@ namespace Cylarel.Digger
         {
             this.Children.Add(this.stackPanel);
 
-            var pauseButton = this.CreateCommandButton(game, MainCommands.PauseCommand, "BestResults");
-            this.stackPanel.Children.Add(pauseButton);
-            var restartButton = this.CreateCommandButton(game, MainCommands.RestartGameCommand, "Restart");
-            this.stackPanel.Children.Add(restartButton);
-            var undoButton = this.CreateCommandButton(game, MainCommands.ReloadLevelCommand, "Undo");
-            this.stackPanel.Children.Add(undoButton);
-            var skipButton = this.CreateCommandButton(game, MainCommands.ContinueCommand, "GoNext");
-            this.stackPanel.Children.Add(skipButton);
-            var settingsButton = this.CreateCommandButton(game, MainCommands.ShowSettingsCommand, "Configure");
-            this.stackPanel.Children.Add(settingsButton);
+            this.stackPanel.Children.Add(this.CreateCommandButton(game, MainCommands.PauseCommand, "BestResults"));
+            this.stackPanel.Children.Add(this.CreateCommandButton(game, MainCommands.RestartGameCommand, "Restart"));
+            this.stackPanel.Children.Add(this.CreateCommandButton(game, MainCommands.ReloadLevelCommand, "Undo"));
+            this.stackPanel.Children.Add(this.CreateCommandButton(game, MainCommands.ContinueCommand, "GoNext"));
+            this.stackPanel.Children.Add(this.CreateCommandButton(game, MainCommands.ShowSettingsCommand, "Configure"));
         }
 
         public void ChangeButtonsState(bool enabled)
         {
-            var buttons = this.stackPanel.Children.OfType<Button>();
-            foreach (var button in buttons)
+            foreach (var button in this.stackPanel.Children.OfType<Button>())
             {
                 button.IsEnabled = enabled;
             }

@@ -25,7 +25,7 @@ namespace Cylarel.Digger
                     this.AnimationState.SetAnimation(1, "shoot", false);
                 }
                 // animation loop when ready for shot
-                else if (action == "CanShoot" && (this.AnimatedObject is Engine.Digger digger))
+                else if (action == nameof(Engine.Digger.CanShoot) && (this.AnimatedObject is Engine.Digger digger))
                 {
                     if (digger.CanShoot)
                     {
@@ -37,7 +37,7 @@ namespace Cylarel.Digger
                 {
                     this.AnimationState.SetAnimation(0, "death", false);
                 }
-                else if (((BaseMovingObject)(object)this.AnimatedObject).IsMoving)
+                else if (((BaseMovingObject)this.AnimatedObject).IsMoving)
                 {
                     this.AnimationState.SetAnimation(0, "move", true);
                 }

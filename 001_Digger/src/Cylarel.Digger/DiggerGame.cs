@@ -34,7 +34,7 @@ namespace Cylarel.Digger
         /// </summary>
         public const string GameSettingsExtra = "GameSettingsExtra";
 
-        private Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch;
+        private SpriteBatch spriteBatch;
 
         private readonly GameInfoPopup gameInfoPopup;
         private readonly NextLevel nextLevelPopup;
@@ -467,9 +467,9 @@ namespace Cylarel.Digger
             return command.CommandParameters is TopLevelActions;
         }
 
-        public void DisposeObject(BaseAnimatedObject movingObject)
+        public void DisposeObject(BaseAnimatedObject gameObject)
         {
-            movingObject.Dispose();
+            gameObject.Dispose();
         }
 
         #endregion
@@ -794,7 +794,7 @@ namespace Cylarel.Digger
             }
             else
             {
-                Panel.PlaySound("LoneDigger", true);
+                Panel.PlaySound(GameSettings.BackgroundSound, true);
             }
         }
 
@@ -900,16 +900,16 @@ namespace Cylarel.Digger
             Panel.Canvas.Size = new Size(Window.ClientBounds.Width,
                                          Window.ClientBounds.Height);
             var activity = (MainActivity)Services.GetService<AndroidGameActivity>();
-            float adHeightInDip = activity.AdHeight * activity.Resources.DisplayMetrics.Density;
-            float topBarHeight = adHeightInDip / Panel.Canvas.Size.Height;
+            float adHeightInPixels = activity.AdHeight * activity.Resources.DisplayMetrics.Density;
+            float topBarHeight = adHeightInPixels / Panel.Canvas.Size.Height;
             Panel.Canvas.Margin = new Thickness(0, topBarHeight, 0, 0);
 
             gameInfoPopup.Style.Background.Transform = new Transformation()
             {
                 Scale = new Vector2(
-                (float)Panel.Canvas.Size.Width * gameInfoPopup.DesiredSize.Width /
+                Panel.Canvas.Size.Width * gameInfoPopup.DesiredSize.Width /
                 (GameInfoPopupStyle.BackgroundImageSize.Width * activity.Resources.DisplayMetrics.Density),
-                (float)Panel.Canvas.Size.Height * gameInfoPopup.DesiredSize.Height /
+                Panel.Canvas.Size.Height * gameInfoPopup.DesiredSize.Height /
                 (GameInfoPopupStyle.BackgroundImageSize.Height * activity.Resources.DisplayMetrics.Density))
             };
 
@@ -921,7 +921,7 @@ namespace Cylarel.Digger
         #region Event Handling
 
         /// <summary>
-        /// Handles the OrientationChagned event of the Window.
+        /// Handles the OrientationChanged event of the Window.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>

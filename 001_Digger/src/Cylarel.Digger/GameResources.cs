@@ -24,7 +24,7 @@ namespace Cylarel.Digger {
 
     #region BackgroundSounds
     private static readonly string[] backgroundSounds
-      = new string[] { "LoneDigger", "DiggerDies" };
+      = new string[] { GameSettings.BackgroundSound, GameSettings.DiggerDiesSound };
     #endregion
 
     private static readonly List<SpriteSheet> backgroundSpriteSheets = new List<SpriteSheet>();
@@ -68,7 +68,7 @@ namespace Cylarel.Digger {
     #endregion
 
     private static readonly string[] soundEffects
-      = new string[] { "DiggerFire", "GoldBroken" };
+      = new string[] { GameSettings.DiggerFireSound, GameSettings.GoldBrokenSound };
     
     public static AnimatorParameters GetAnimationParameters(Type gameObjectType)
     {
@@ -167,18 +167,18 @@ namespace Cylarel.Digger {
     private static void LoadBackgroundSpriteSheets(ContentManager content, GameFieldPanel gameField)
     {
       int backgroundCount = backgroundImages.Length;
-      var activity_manager = gameField.Services.GetService<Microsoft.Xna.Framework.AndroidGameActivity>().GetSystemService(Android.Content.Context.ActivityService) as Android.App.ActivityManager;
+      var activityManager = gameField.Services.GetService<AndroidGameActivity>().GetSystemService(Android.Content.Context.ActivityService) as Android.App.ActivityManager;
 
-      if (activity_manager != null) {
-        var memory_info = new Android.App.ActivityManager.MemoryInfo();
-        activity_manager.GetMemoryInfo (memory_info);
+      if (activityManager != null) {
+        var memoryInfo = new Android.App.ActivityManager.MemoryInfo();
+        activityManager.GetMemoryInfo (memoryInfo);
 
-        if (memory_info.AvailMem < 350000000) {
-          if (memory_info.AvailMem > 300000000) {
+        if (memoryInfo.AvailMem < 350000000) {
+          if (memoryInfo.AvailMem > 300000000) {
             backgroundCount = 4;
-          } else if (memory_info.AvailMem > 270000000) {
+          } else if (memoryInfo.AvailMem > 270000000) {
             backgroundCount = 3;
-          } else if (memory_info.AvailMem > 240000000) {
+          } else if (memoryInfo.AvailMem > 240000000) {
             backgroundCount = 2;
           } else {
             backgroundCount = 1;

@@ -17,11 +17,11 @@ namespace Cylarel.Digger
 			Rect rect = DestinationRect;
 			Rect movingObjectRect = new Rect();
 
-			if (((BaseAnimatedObject)movingObject).Animator is MovingObjectAnimator movingObjectAnimator)
+			if (movingObject.Animator is MovingObjectAnimator movingObjectAnimator)
 			{
 				movingObjectRect = movingObjectAnimator.DestinationRect;
 			}
-			else if (((BaseAnimatedObject)movingObject).Animator is SpineObjectAnimator spineObjectAnimator)
+			else if (movingObject.Animator is SpineObjectAnimator spineObjectAnimator)
 			{
 				movingObjectRect = spineObjectAnimator.DestinationRect;
 			}

@@ -46,7 +46,7 @@ namespace Cylarel.Digger {
 
       if (resultCode == Result.Ok)
       {
-        string settings = data.GetStringExtra("GameSettingsExtra");
+        string settings = data.GetStringExtra(DiggerGame.GameSettingsExtra);
         diggerGame.UpdateSettings(settings);
       }
       else

@@ -77,7 +77,7 @@ namespace Cylarel.Digger.Popups
             {
                 FontSize = 0.006,
                 Background = new SolidColorBrush(new Color(0, 0, 0, 10)),
-                Foreground = new SolidColorBrush(new Color(255, 255, 255, 255)),
+                Foreground = new SolidColorBrush(Color.White),
                 Margin = new Thickness(3 * Style.StrokeThickness, Style.StrokeThickness, 3 * Style.StrokeThickness,
                     Style.StrokeThickness)
             };
@@ -168,12 +168,12 @@ namespace Cylarel.Digger.Popups
                     tb.Text = gamePanel.GetLocalizedString(button.Name + "Text");                   
                 }
                 button.DesiredSize = buttonsStackPanel.Style.Orientation == Orientation.Vertical ? 
-                    new Size(DesiredSize.Width - 2* Style.StrokeThickness, 0.05): 
-                    new Size((DesiredSize.Width - 2*Style.StrokeThickness)/ 2, 0.07);
+                    new Size(DesiredSize.Width - 2* Style.StrokeThickness, ButtonRelativeHeightForVertical): 
+                    new Size((DesiredSize.Width - 2*Style.StrokeThickness)/ 2, ButtonRelativeHeightForHorizontal);
             }
             clickToContinue.Text = gamePanel.GetLocalizedString("ClickHearToContinueText");
             ResultListRenderer.Style.ButtonHeight =
-                (double)(buttonsStackPanel.Style.Orientation == Orientation.Vertical ? ButtonRelativeHeightForVertical : ButtonRelativeHeightForHorizontal);
+                buttonsStackPanel.Style.Orientation == Orientation.Vertical ? ButtonRelativeHeightForVertical : ButtonRelativeHeightForHorizontal;
             base.Measure(gamePanel, availableSize);
         }
 

@@ -44,7 +44,7 @@ namespace Cylarel.Digger.Popups
                 Image = gameField.Content.Load<Texture2D>(imageUri);
             }
 
-            Stroke = new SolidColorBrush(new Color(255, 0, 0, 255));
+            Stroke = new SolidColorBrush(Color.Red);
             base.LoadResources(gameField);
 		}
 	}
